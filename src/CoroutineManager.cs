@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Singleton host for starting coroutines.
+/// </summary>
+public class CoroutineManager : Singleton<CoroutineManager>
+{
+}
