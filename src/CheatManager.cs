@@ -102,18 +102,18 @@ public class CheatManager : Singleton<CheatManager>
         };
         decreaseUnitCountButton.onClick.AddListener(() =>
         {
-            // Unit count edits apply only during PreOps.
-            if(Singleton<GameManager>.Instance.currentPhase != GamePhase.PreOps) return;
+            // Unit count edits apply only during Morning.
+            if(Singleton<GameManager>.Instance.currentPhase != GamePhase.Morning) return;
             Singleton<CrewManager>.Instance.RemoveAvailableUnit(1);
         });
         increaseUnitCountButton.onClick.AddListener(() =>
         {
-            if(Singleton<GameManager>.Instance.currentPhase != GamePhase.PreOps) return;
+            if(Singleton<GameManager>.Instance.currentPhase != GamePhase.Morning) return;
             Singleton<CrewManager>.Instance.AddAvailableUnit(1);
         });
         resetUnitCountButton.onClick.AddListener(() =>
         {
-            if(Singleton<GameManager>.Instance.currentPhase != GamePhase.PreOps) return;
+            if(Singleton<GameManager>.Instance.currentPhase != GamePhase.Morning) return;
             Singleton<CrewManager>.Instance.UpdateUnitCountToZone();
         });
         
@@ -367,5 +367,18 @@ public class CheatManager : Singleton<CheatManager>
     // Update is called once per frame
     void Update()
     {
+        HandleOpeningWithShortcut();
+
+        bool isControlHeld = Keyboard.current.ctrlKey.isPressed;
+        bool isShiftHeld = Keyboard.current.shiftKey.isPressed;
+        if (!isControlHeld && !isShiftHeld) return;
+
+        CheatParameter[] cheats = isControlHeld && isShiftHeld ? ControlShiftFKeyArray :
+            isControlHeld ? ControlFKeyArray : ShiftFKeyArray;
+        for (int i = 0; i < cheats.Length && i < 12; i++)
+        {
+            if (Keyboard.current[Key.F1 + i].wasPressedThisFrame && cheats[i]?.CheatName?.Length > 0)
+                Execute(cheats[i]);
+        }
     }
 }

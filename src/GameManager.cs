@@ -356,6 +356,11 @@ public class GameManager : Singleton<GameManager>
 			// AreAllShipPiecesCollected.
 			shipPiecesObtainedInThisArea.Add(resource);
 		}
+		else if (resource.resourceType == ResourceType.UnitToSave)
+		{
+			missingCrewMembersFoundInThisArea.Add(resource);
+			Singleton<CrewManager>.Instance.AddAvailableUnit(ship.transform.position);
+		}
 	}
 	
 	/// <summary>

@@ -22,7 +22,7 @@ public class RecapEfficiencyInterface : MonoBehaviour
     public RatingPanelInterface ratingPanel;
 
     /// <summary>
-    /// Counts every interaction since the last early morning; it is reset then and never
+    /// Counts every interaction since the last morning; it is reset then and never
     /// decremented.
     /// </summary>
     private int tasksCompletedCount;
@@ -43,7 +43,7 @@ public class RecapEfficiencyInterface : MonoBehaviour
 
     private void GameManager_OnPhaseChanged(GamePhase phase)
     {
-        if(phase == GamePhase.EarlyMorning)
+        if(phase == GamePhase.Morning)
             tasksCompletedCount = 0;
     }
 

@@ -18,7 +18,7 @@ public class RecapFoodInterface : MonoBehaviour
 
     public LocalizedTMP remainingDaysAvailable;
     /// <summary>
-    /// Food at the last early morning, or at Start before the first morning.
+    /// Food at the last morning, or at Start before the first morning.
     /// </summary>
     private int _morningFoodAmount;
 
@@ -48,7 +48,7 @@ public class RecapFoodInterface : MonoBehaviour
 
     private void GameManager_OnPhaseChanged(GamePhase phase)
     {
-        if(phase == GamePhase.EarlyMorning)
+        if(phase == GamePhase.Morning)
             _morningFoodAmount = GameManager.Instance.resourceInventory.GetResourceAmount(ResourceType.Food);
     }
 

@@ -148,7 +148,7 @@ public class RecapInterface : MonoBehaviour
 
     private void GameManager_OnPhaseChanged(GamePhase phase)
     {
-        if (phase == GamePhase.EarlyMorning)
+        if (phase == GamePhase.Morning)
         {
             nextDayButton.interactable = false;
 

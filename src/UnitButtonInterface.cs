@@ -216,9 +216,9 @@ public class UnitButtonInterface : MonoBehaviour
     
     private void ClickedFromCrewList()
     {
-        // Clicks toggle ship membership only during the Evening phase in swap mode; otherwise they
+        // Clicks toggle ship membership only during the Morning phase in swap mode; otherwise they
         // select the unit on the board.
-        if (_isSwapModeActive && GameManager.Instance.currentPhase == GamePhase.Evening)
+        if (_isSwapModeActive && GameManager.Instance.currentPhase == GamePhase.Morning)
         {
             CrewManager.Instance.ToggleUnitInShip(unitIndex);
         }
@@ -233,7 +233,7 @@ public class UnitButtonInterface : MonoBehaviour
         // An empty ship slot has no unit to toggle or open.
         if (unitIndex == -1) return;
         
-        if (_isSwapModeActive && GameManager.Instance.currentPhase == GamePhase.Evening)
+        if (_isSwapModeActive && GameManager.Instance.currentPhase == GamePhase.Morning)
         {
             CrewManager.Instance.ToggleUnitInShip(unitIndex);
         }

@@ -6,6 +6,13 @@ public class ZoomToggleInterface : MonoBehaviour
 
     public void ToggleCameraZoom()
     {
+        CameraManager cameraManager = Singleton<CameraManager>.Instance;
+        Vector2 zoomLevels = cameraManager.zoomLevels;
+        // Goes to whichever end of the zoom range is farther from the current zoom.
+        cameraManager.zoomTarget =
+            Mathf.Abs(cameraManager.zoomTarget - zoomLevels.x) > Mathf.Abs(cameraManager.zoomTarget - zoomLevels.y)
+                ? zoomLevels.x
+                : zoomLevels.y;
     }
 
     /// <summary>
