@@ -1,4 +1,3 @@
-using AudioUtilities;
 using NaughtyAttributes;
 using UnityEngine;
 

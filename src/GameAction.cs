@@ -23,9 +23,9 @@ public class GameAction : IEquatable<GameAction> {
         set {
             // Unsubscribing from the old dependency first means a replaced dependency can no
             // longer dequeue this action.
-            if (_dependencyGameAction != null) _dependencyGameAction.Dequeued -= DependencyOnDequeued;
+            if (_dependencyGameAction is not null) _dependencyGameAction.Dequeued -= DependencyOnDequeued;
             _dependencyGameAction = value;
-            if (value != null) _dependencyGameAction.Dequeued += DependencyOnDequeued;
+            if (value is not null) _dependencyGameAction.Dequeued += DependencyOnDequeued;
         }
     }
 
@@ -44,7 +44,7 @@ public class GameAction : IEquatable<GameAction> {
     /// </summary>
     public void SetToRemovedFromUnitGameActions() {
         Dequeued?.Invoke();
-        if (dependencyGameAction != null) dependencyGameAction.Dequeued -= DependencyOnDequeued;
+        if (dependencyGameAction is not null) dependencyGameAction.Dequeued -= DependencyOnDequeued;
     }
     
     public GameAction(InteractableDynamic interactable){

@@ -167,14 +167,14 @@ public class GameActionManager : Singleton<GameActionManager>
       // is used only when none exists and its resource is accepted.
       game_action_to_add.dependencyGameAction = _orderedGameActions.FirstOrDefault(game_action => game_action.outputInteractable == interactable);
       
-      if (game_action_to_add.dependencyGameAction == null && 
-          interactable is InteractableRequiringResource interactable_requiring_resource && follow_up_target_action != null &&
+      if (game_action_to_add.dependencyGameAction is null && 
+          interactable is InteractableRequiringResource interactable_requiring_resource && follow_up_target_action is not null &&
           interactable_requiring_resource.IsResourceValid(resource_needed))
       {
          game_action_to_add.dependencyGameAction = follow_up_target_action;
       }
 
-      if (follow_up_target_action == null)
+      if (follow_up_target_action is null)
       {
          unit_queued_actions.Add(game_action_to_add);
       }
@@ -226,7 +226,7 @@ public class GameActionManager : Singleton<GameActionManager>
    
    public void DequeueGameAction(GameAction game_action_to_remove)
    {
-      if (game_action_to_remove == null)
+      if (game_action_to_remove is null)
       {
          return;
       }
@@ -288,7 +288,7 @@ public class GameActionManager : Singleton<GameActionManager>
       GameAction game_action = interactable is InteractableDynamicBulk interactable_bulk
          ? interactable_bulk.gameAction
          : unit_game_actions.queuedActions.FirstOrDefault(action => action.interactable == interactable);
-      if (game_action != null)
+      if (game_action is not null)
       {
          DequeueGameAction(game_action);
       }
@@ -304,7 +304,7 @@ public class GameActionManager : Singleton<GameActionManager>
       // Materialized with ToList before dequeuing, since each dequeue changes queuedActions.
       foreach (GameAction game_action in
                unit_game_actions.queuedActions.Where(action =>
-                  action == null || !action.interactable || !action.interactable.CanStayQueued()).ToList())
+                  action is null || !action.interactable || !action.interactable.CanStayQueued()).ToList())
       {
          DequeueGameAction(game_action);
       }

@@ -11,7 +11,8 @@ public enum InGameUIState
 	Recapitulation,
 	Pause,
 	Ending,
-	Dialogue
+	Dialogue,
+	LogBook
 }
 
 public class InGameUIManager : Singleton<InGameUIManager>

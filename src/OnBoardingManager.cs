@@ -594,7 +594,7 @@ public class OnBoardingManager : Singleton<OnBoardingManager>
         }
         
         // Single & is a non-short-circuit logical AND on bools, so the result is the same as &&.
-        if (_interactablesNeedingConfirmation.Count > 0 & is_added && game_action != null)
+        if (_interactablesNeedingConfirmation.Count > 0 & is_added && game_action is not null)
         {
             foreach (InteractableBase interactable in _interactablesNeedingConfirmation)
             {

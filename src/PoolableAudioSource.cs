@@ -1,5 +1,4 @@
 using DG.Tweening;
-using JupiterLib;
 using System.Collections;
 using UnityEngine;
 using Random = UnityEngine.Random;

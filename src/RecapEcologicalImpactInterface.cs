@@ -99,7 +99,7 @@ public class RecapEcologicalImpactInterface : MonoBehaviour
             // The count is appended after the localized label, and the label form is plural only
             // when the count is above 1.
             treesCutDownLabelText.UpdateTextWithFormat($"{{0}} ({ScoreManager.Instance.treesCutDownTodayAmount})",
-                ScoreManager.Instance.treesCutDownTodayAmount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+                ScoreManager.Instance.treesCutDownTodayAmount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
         }
         else
         {
@@ -114,7 +114,7 @@ public class RecapEcologicalImpactInterface : MonoBehaviour
             rocksDestroyedScoreAmountText.transform.parent.gameObject.SetActive(true);
             rocksDestroyedScoreAmountText.text = $"{ScoreManager.Instance.rockDestroyedTodayAmount * gameSettings.rockDestroyedScoreAmount}";
             rocksDestroyedLabelText.UpdateTextWithFormat($"{{0}} ({ScoreManager.Instance.rockDestroyedTodayAmount})",
-                ScoreManager.Instance.rockDestroyedTodayAmount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+                ScoreManager.Instance.rockDestroyedTodayAmount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
         }
         else
         {
@@ -130,7 +130,7 @@ public class RecapEcologicalImpactInterface : MonoBehaviour
             // A "+" is prefixed because planting only adds score; e.g. 2 trees at 10 show "+20".
             treesPlantedScoreAmountText.text = $"+{ScoreManager.Instance.treesPlantedTodayAmount * gameSettings.treePlantedScoreAmount}";
             treesPlantedLabelText.UpdateTextWithFormat($"{{0}} ({ScoreManager.Instance.treesPlantedTodayAmount})",
-                ScoreManager.Instance.treesPlantedTodayAmount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+                ScoreManager.Instance.treesPlantedTodayAmount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
         }
         else
         {
@@ -145,7 +145,7 @@ public class RecapEcologicalImpactInterface : MonoBehaviour
             pollutionCleanedScoreAmountText.transform.parent.gameObject.SetActive(true);
             pollutionCleanedScoreAmountText.text = $"+{ScoreManager.Instance.pollutionCleanedTodayAmount * gameSettings.pollutionCleanedScoreAmount}";
             pollutionCleanedLabelText.UpdateTextWithFormat($"{{0}} ({ScoreManager.Instance.pollutionCleanedTodayAmount})",
-                ScoreManager.Instance.pollutionCleanedTodayAmount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+                ScoreManager.Instance.pollutionCleanedTodayAmount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
         }
         else
         {

@@ -30,10 +30,10 @@ public class RecapEfficiencyInterface : MonoBehaviour
     private void UpdateInterface()
     {
         crewCountText.text = $"{CrewManager.Instance.availableUnitCount}";
-        crewCountLabelText.UpdateText(CrewManager.Instance.availableUnitCount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+        crewCountLabelText.UpdateText(CrewManager.Instance.availableUnitCount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
 
         tasksCompletedCountText.text = $"{tasksCompletedCount}";
-        tasksCompletedCountLabelText.UpdateText(tasksCompletedCount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+        tasksCompletedCountLabelText.UpdateText(tasksCompletedCount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
 
         // The average activity rate is a 0 to 1 fraction; e.g. 0.456 shows "46%".
         activityRateText.text = $"{CrewManager.Instance.GetAverageActivityRate() * 100f:0}%";

@@ -32,18 +32,18 @@ public class RecapFoodInterface : MonoBehaviour
         // 10 = +2.
         var obtainedValue = food_amount + CrewManager.Instance.foodConsumedToday - _morningFoodAmount;
         obtainedFoodAmountText.text = $"+{obtainedValue}";
-        obtainedFoodLabelText.UpdateText(obtainedValue > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+        obtainedFoodLabelText.UpdateText(obtainedValue > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
 
         consumedFoodAmountText.text = $"-{CrewManager.Instance.foodConsumedToday}";
-        consumedFoodLabelText.UpdateText(CrewManager.Instance.foodConsumedToday > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+        consumedFoodLabelText.UpdateText(CrewManager.Instance.foodConsumedToday > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
 
         remainingFoodAmountText.text = $"{food_amount}/{GameManager.Instance.gameSettings.maxFood}";
-        remainingFoodLabelText.UpdateText(food_amount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+        remainingFoodLabelText.UpdateText(food_amount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
 
         // A crew of zero is treated as one, so the division below never divides by zero.
         var availableUnitCount = CrewManager.Instance.availableUnitCount == 0 ? 1 : CrewManager.Instance.availableUnitCount;
         // Integer division rounds down; e.g. 7 food for 3 crew shows 2 days.
-        remainingDaysAvailable.UpdateText($"{food_amount / availableUnitCount}", food_amount/availableUnitCount > 1 ? GenderAndNumber.Plural_Feminin : GenderAndNumber.Singular_Feminin);
+        remainingDaysAvailable.UpdateText($"{food_amount / availableUnitCount}", food_amount/availableUnitCount > 1 ? GenderAndNumber.FemininePlural : GenderAndNumber.FeminineSingular);
     }
 
     private void GameManager_OnPhaseChanged(GamePhase phase)

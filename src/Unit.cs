@@ -61,7 +61,7 @@ public class Unit : MonoBehaviour
 
     public void OnQueuedActionUpdated()
     {
-        Singleton<GameActionManager>.Instance.CallQueuedActionsUpdated(this);
+        Singleton<GameActionManager>.Instance.CallQueuedActionsUpdated(this, null, true);
     }
 
     private void StartDayPhase()
@@ -247,7 +247,7 @@ public class Unit : MonoBehaviour
     {
         // Impossible when the target is gone, inactive, or taken by someone else. A target that
         // allows multiple interaction is never considered taken.
-        return !action.interactable || !action.interactable.gameObject.activeSelf || action.interactable.state != InteractableDynamicState.Available && !action.interactable.allowMultipleInteraction;
+        return !action.interactable || !action.interactable.gameObject.activeSelf || action.interactable.state != InteractableState.Waiting && !action.interactable.allowMultipleInteraction;
     }
 
     private IEnumerator DropCarriedResourceAtPosition(GameAction action)
@@ -543,7 +543,7 @@ public class Unit : MonoBehaviour
         
         StopCoroutine(_dayPhaseCoroutine);
         _dayPhaseCoroutine = null;
-        if (currentGameAction != null && currentGameAction.interactable)
+        if (currentGameAction is not null && currentGameAction.interactable)
             currentGameAction.interactable.InteractionAborted();
         StartCoroutine(TryDropCarriedItem());
         StartCoroutine(GoToSpawnPoint(true));

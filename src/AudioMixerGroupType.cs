@@ -1,0 +1,6 @@
+public enum AudioMixerGroupType
+{
+    Music,
+    Gameplay,
+    UI
+}

@@ -1,0 +1,6 @@
+public enum CameraControllerState
+{
+    None,
+    PreDragging,
+    Dragging
+}

@@ -1,0 +1,7 @@
+public enum ControllerPhaseState
+{
+    None,
+    UnitSelected,
+    InteractableSelected,
+    WaitingForFollowUpTask
+}

@@ -1,0 +1,4 @@
+public static class CustomDelegates
+{
+    public delegate void VoidHandler();
+}

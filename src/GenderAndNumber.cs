@@ -1,0 +1,12 @@
+public enum GenderAndNumber
+{
+    None,
+    Masculine,
+    MasculineSingular,
+    MasculinePlural,
+    Feminine,
+    FeminineSingular,
+    FemininePlural,
+    Singular,
+    Plural
+}

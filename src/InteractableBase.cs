@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// A piece that stands on a board tile.
+/// </summary>
+public class InteractableBase : MonoBehaviour
+{
+    public delegate void InteractableHandler(InteractableBase interactable);
+
+    public event InteractableHandler Deactivated;
+
+    public Tile tile { get; private set; }
+
+    protected Vector2Int mapCoordinates;
+
+    public bool IsLinkedToTile => tile && tile.interactable == this;
+
+    public virtual void Clicked()
+    {
+    }
+
+    public virtual void Initialize(Vector2Int map_coordinates)
+    {
+        mapCoordinates = map_coordinates;
+    }
+
+    /// <summary>
+    /// Becomes the tile's interactable and stands on it.
+    /// </summary>
+    public void InitializeFromTile(Tile tile)
+    {
+        this.tile = tile;
+        tile.interactable = this;
+        transform.position = tile.interactablePosition;
+        Initialize(tile.mapCoordinates);
+        Singleton<LevelManager>.Instance.CallInteractableInitialized(this, tile, true);
+    }
+
+    /// <summary>
+    /// Leaves the board. The object is deactivated before Deactivated is raised, so a handler that
+    /// puts another piece back on the tile is not undone by this one's OnDisable.
+    /// </summary>
+    public virtual void Deactivate()
+    {
+        if (IsLinkedToTile)
+            tile.interactable = null;
+
+        gameObject.SetActive(false);
+        Deactivated?.Invoke(this);
+        Singleton<LevelManager>.Instance.CallInteractableInitialized(this, tile, false);
+    }
+}

@@ -1,0 +1,7 @@
+public enum InteractableState
+{
+    Waiting,
+    UnitInteracting,
+    Processing,
+    Done
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "NewLevel", menuName = "Drone Explorers/Level")]
+public class Level_ScriptableObject : ScriptableObject_Base
+{
+    public Zone_ScriptableObject linkedZone;
+    /// <summary>
+    /// Holds the level's tiles, interactables, ship, spawn points and cinematic shots.
+    /// </summary>
+    public GameObject levelPrefab;
+}

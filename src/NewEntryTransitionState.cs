@@ -1,0 +1,7 @@
+public enum NewEntryTransitionState
+{
+    Closed,
+    Opening,
+    Opened,
+    Closing
+}

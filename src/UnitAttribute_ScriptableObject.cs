@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "NewUnitAttribute", menuName = "Drone Explorers/Unit Attribute")]
+public class UnitAttribute_ScriptableObject : ScriptableObject_Base
+{
+    /// <summary>
+    /// Most stacks a unit can hold.
+    /// </summary>
+    public int instanceLimit = 1;
+    public bool doesResetAtEndOfDay;
+}

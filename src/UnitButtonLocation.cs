@@ -1,0 +1,6 @@
+public enum UnitButtonLocation
+{
+    CrewList,
+    Ship,
+    LogBook
+}

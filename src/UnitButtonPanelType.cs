@@ -1,0 +1,6 @@
+public enum UnitButtonPanelType
+{
+    Portrait,
+    InShip,
+    Empty
+}

@@ -1,0 +1,10 @@
+public enum UnitState
+{
+    Unavailable,
+    WaitingForDay,
+    Moving,
+    WaitingForTaskAvailability,
+    Interacting,
+    DoneForTheDay,
+    Hungry
+}
