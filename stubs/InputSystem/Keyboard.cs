@@ -54,16 +54,6 @@ namespace UnityEngine.InputSystem
 
         public ButtonControl ctrlKey => new AnyKeyControl(this[Key.LeftCtrl], this[Key.RightCtrl]);
         public ButtonControl shiftKey => new AnyKeyControl(this[Key.LeftShift], this[Key.RightShift]);
-        public KeyControl leftCtrlKey => this[Key.LeftCtrl];
-        public KeyControl rightCtrlKey => this[Key.RightCtrl];
-        public KeyControl leftShiftKey => this[Key.LeftShift];
-        public KeyControl rightShiftKey => this[Key.RightShift];
-        public KeyControl spaceKey => this[Key.Space];
-        public KeyControl escapeKey => this[Key.Escape];
-        public KeyControl upArrowKey => this[Key.UpArrow];
-        public KeyControl downArrowKey => this[Key.DownArrow];
-        public KeyControl leftArrowKey => this[Key.LeftArrow];
-        public KeyControl rightArrowKey => this[Key.RightArrow];
         public KeyControl wKey => this[Key.W];
         public KeyControl aKey => this[Key.A];
         public KeyControl sKey => this[Key.S];
@@ -71,17 +61,6 @@ namespace UnityEngine.InputSystem
         public KeyControl qKey => this[Key.Q];
         public KeyControl eKey => this[Key.E];
         public KeyControl f1Key => this[Key.F1];
-        public KeyControl f2Key => this[Key.F2];
-        public KeyControl f3Key => this[Key.F3];
-        public KeyControl f4Key => this[Key.F4];
-        public KeyControl f5Key => this[Key.F5];
-        public KeyControl f6Key => this[Key.F6];
-        public KeyControl f7Key => this[Key.F7];
-        public KeyControl f8Key => this[Key.F8];
-        public KeyControl f9Key => this[Key.F9];
-        public KeyControl f10Key => this[Key.F10];
-        public KeyControl f11Key => this[Key.F11];
-        public KeyControl f12Key => this[Key.F12];
     }
 }
 
