@@ -162,7 +162,7 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         // Unit clicks are ignored while a drop target is pending, because switching units would
         // orphan the queued action.
         if (controllerState == ControllerPhaseState.WaitingForFollowUpTask ||
-            Singleton<GameManager>.Instance.currentPhase != GamePhase.Day)
+            Singleton<GameManager>.Instance.currentPhase != GamePhase.Morning)
             return;
 
         TryKeepCurrentInteractable();
@@ -176,7 +176,7 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
     public void SelectUnit(Unit unit)
     {
         if (controllerState == ControllerPhaseState.WaitingForFollowUpTask ||
-            Singleton<GameManager>.Instance.currentPhase != GamePhase.Day ||
+            Singleton<GameManager>.Instance.currentPhase != GamePhase.Morning ||
             unit == currentSelectedUnit || unit.state == UnitState.Hungry)
             return;
 
@@ -219,10 +219,10 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         interactable.Clicked();
 
 
-        // Only a fed, selected unit during the day can queue a queueable dynamic interactable;
+        // Only a fed, selected unit during the morning can queue a queueable dynamic interactable;
         // while one is already chosen only resource-requiring ones replace it.
         if (!currentSelectedUnit || currentSelectedUnit.state == UnitState.Hungry ||
-            Singleton<GameManager>.Instance.currentPhase != GamePhase.Day ||
+            Singleton<GameManager>.Instance.currentPhase != GamePhase.Morning ||
             controllerState == ControllerPhaseState.InteractableSelected ||
             interactable is not InteractableDynamic interactableDynamic || !interactableDynamic.CanBeQueued() ||
             currentSelectedInteractable && interactable is not InteractableRequiringResource) return;

@@ -359,7 +359,9 @@ public class GameManager : Singleton<GameManager>
 		else if (resource.resourceType == ResourceType.UnitToSave)
 		{
 			missingCrewMembersFoundInThisArea.Add(resource);
-			Singleton<CrewManager>.Instance.AddAvailableUnit(ship.transform.position);
+			// The rescued member has no task today, so it counts as done at once.
+			Unit rescued_unit = Singleton<CrewManager>.Instance.AddAvailableUnit(ship.transform.position);
+			if (rescued_unit) Singleton<CrewManager>.Instance.AddUnitToDoneList(rescued_unit);
 		}
 	}
 	

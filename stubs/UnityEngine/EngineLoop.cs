@@ -148,33 +148,39 @@ namespace UnityEngine
         {
             if (obj == null) return;
             if (obj is Transform) { Debug.LogError("Destroying the transform component is not permitted.", obj); return; }
-            GameObject go = obj as GameObject;
-            List<GameObject> tree = go is not null ? go.Tree().ToList() : new List<GameObject>();
-            List<Behaviour> behaviours = go is not null ? tree.SelectMany(g => g._components.OfType<Behaviour>()).ToList()
-                : obj is Behaviour one ? new List<Behaviour> { one } : new List<Behaviour>();
+            if (obj is GameObject go) { DestroyTrees(new List<GameObject> { go }); return; }
+            if (obj is Behaviour one)
+            {
+                if (one._live) { one._live = false; Send(one, "OnDisable"); one.OnBecameDead(); }
+                if (one._awoken) Send(one, "OnDestroy");
+                StopCoroutines(one);
+            }
+            obj._destroyed = true;
+            if (obj is Component comp) comp._gameObject._components.Remove(comp);
+        }
+
+        /// <summary>Every OnDisable of the trees, then every OnDestroy, and only then are they gone, as a scene unloads.</summary>
+        static void DestroyTrees(List<GameObject> roots)
+        {
+            List<GameObject> tree = roots.SelectMany(r => r.Tree()).ToList();
+            List<Behaviour> behaviours = tree.SelectMany(g => g._components.OfType<Behaviour>()).ToList();
             foreach (Behaviour b in behaviours)
                 if (b._live) { b._live = false; Send(b, "OnDisable"); b.OnBecameDead(); }
             foreach (Behaviour b in behaviours)
                 if (b._awoken) Send(b, "OnDestroy");
             foreach (Behaviour b in behaviours) StopCoroutines(b);
-            obj._destroyed = true;
-            if (go is not null)
+            foreach (GameObject g in tree)
             {
-                foreach (GameObject g in tree)
-                {
-                    g._destroyed = true;
-                    foreach (Component c in g._components) c._destroyed = true;
-                }
-                go.transform.SetParentRaw(null);
+                g._destroyed = true;
+                foreach (Component c in g._components) c._destroyed = true;
             }
-            else if (obj is Component comp) comp._gameObject._components.Remove(comp);
+            foreach (GameObject r in roots) r.transform.SetParentRaw(null);
         }
 
         /// <summary>Destroys every scene object (not those kept by DontDestroyOnLoad) at once.</summary>
         internal static void DestroyScene()
         {
-            foreach (GameObject g in _gameObjects.ToList())
-                if (!g._destroyed && g.transform.parent is null && !g._dontDestroyOnLoad) DestroyNow(g);
+            DestroyTrees(_gameObjects.Where(g => !g._destroyed && g.transform.parent is null && !g._dontDestroyOnLoad).ToList());
             Cleanup();
         }
 

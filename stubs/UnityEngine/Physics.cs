@@ -39,8 +39,8 @@ namespace UnityEngine
             .Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
             .SelectMany(g => g._components.OfType<BoxCollider>()).Where(b => b.enabled);
 
-        /// <summary>Distance along the ray to the box grown by margin; 0 when the origin is inside (only if inside counts).</summary>
-        static float? Hit(BoxCollider box, Vector3 origin, Vector3 dir, float margin, bool insideCounts)
+        /// <summary>Distance along the ray to the box grown by margin; none when the origin is already inside, as in Unity.</summary>
+        static float? Hit(BoxCollider box, Vector3 origin, Vector3 dir, float margin)
         {
             Vector3 min = box.Min - Vector3.one * margin, max = box.Max + Vector3.one * margin;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
@@ -53,8 +53,7 @@ namespace UnityEngine
                 near = Math.Max(near, Math.Min(t1, t2));
                 far = Math.Min(far, Math.Max(t1, t2));
             }
-            if (near > far || far < 0f) return null;
-            if (near < 0f) return insideCounts ? 0f : null;
+            if (near > far || near < 0f) return null;
             return near;
         }
 
@@ -69,7 +68,7 @@ namespace UnityEngine
             float best = maxDistance;
             bool found = false;
             foreach (BoxCollider box in Boxes(layerMask))
-                if (Hit(box, origin, dir, 0f, false) is float d && d <= best)
+                if (Hit(box, origin, dir, 0f) is float d && d <= best)
                 {
                     if (found && d == best) continue;
                     best = d; found = true;
@@ -84,8 +83,8 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             var hits = new List<RaycastHit>();
             foreach (BoxCollider box in Boxes(layerMask))
-                if (Hit(box, origin, dir, radius, true) is float d && d <= maxDistance)
-                    hits.Add(new RaycastHit { collider = box, distance = d, point = d == 0f ? Vector3.zero : origin + dir * d });
+                if (Hit(box, origin, dir, radius) is float d && d <= maxDistance)
+                    hits.Add(new RaycastHit { collider = box, distance = d, point = origin + dir * d });
             int n = 0;
             foreach (RaycastHit h in hits.OrderBy(h => h.distance).Take(results.Length)) results[n++] = h;
             return n;
