@@ -108,10 +108,11 @@ public class LevelManager : Singleton<LevelManager>
         _onBoardingInterface = _levelInstance.GetComponentInChildren<OnBoardingInterface>(true);
         if (_onBoardingInterface) _onBoardingInterface.Initialize();
 
+        // Saved before LevelLoaded adds the zone's landing score, which a continued game adds again.
+        if (!isCurrentLevelOnboarding) Singleton<SaveManager>.Instance.Save();
+
         LevelLoaded?.Invoke(level);
         LateLevelLoaded?.Invoke(level);
-
-        if (!isCurrentLevelOnboarding) Singleton<SaveManager>.Instance.Save();
     }
 
     private void BuildGrid()

@@ -1,0 +1,121 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static HostAssets;
+
+/// <summary>
+/// Rules of the day: who eats, what the hungry may do, overtime, the abilities' multipliers and the evening
+/// dialogue's pick and cooldown.
+/// </summary>
+public class DayRuleTests
+{
+    private static UnitState[] States => CrewManager.Instance.units.Take(CrewManager.Instance.availableUnitCount).Select(unit => unit.state).ToArray();
+
+    private static void Swap(string button) => Play.Do("toggle HUD/swapModeToggle on", button, "toggle HUD/swapModeToggle off");
+
+    /// <summary>Runs the day frame by frame; the units' states in its last frame.</summary>
+    private static UnitState[] LastStatesOfTheDay()
+    {
+        UnitState[] states = States;
+        for (int i = 0; i < 900 && GameManager.Instance.currentPhase == GamePhase.Day; i++)
+        {
+            states = States;
+            Play.Do("wait 0.034");
+        }
+        return states;
+    }
+
+    [Fact]
+    public void OutsideCrewEatsFirstAndTheHungrySkipTheDay()
+    {
+        Play.NewGame();
+        GameManager.Instance.RemoveResource(ResourceType.Food, 1);
+        Swap(R.Select(0));
+        Assert.True(Play.Unit(0).isInsideShip);
+        R.EndDay();
+        Assert.Equal(new[] { UnitState.Hungry, UnitState.WaitingForDay, UnitState.WaitingForDay }, States);
+        R.NextDay();
+        Swap("press Ship/shipSlot0/mainButton");
+        Assert.False(Play.Unit(0).isInsideShip);
+        Play.Do(R.Select(0), "click 2 0");
+        Assert.Null(BoardControllerManager.Instance.currentSelectedUnit);
+        // The day ends without the hungry unit, which never starts it; with no food left nobody eats, and the recap
+        // offers no next day.
+        Play.Do("press HUD/startDayButton", "wait 0.2");
+        Assert.Equal(GamePhase.EndOfDay, GameManager.Instance.currentPhase);
+        Assert.Equal(UnitState.Hungry, Play.Unit(0).state);
+        R.Until(GamePhase.Evening);
+        Assert.All(States, state => Assert.Equal(UnitState.Hungry, state));
+        Assert.False(Object.FindObjectOfType<RecapInterface>().nextDayButton.interactable);
+    }
+
+    [Fact]
+    public void EveningDialogueFollowsTheFirstFlagAndFallsBackWhileOnCooldown()
+    {
+        Play.NewGame();
+        GameManager.Instance.RemoveResource(ResourceType.Food, 1);
+        Swap(R.Select(0));
+        // Every evening someone is hungry (food for one unit from the second day on); the hungry flag comes before the
+        // low food and the neutral impact ones. Its one dialogue rests for two day changes.
+        string[] keys = new string[3];
+        for (int day = 0; day < 3; day++)
+        {
+            if (day > 0) GameManager.Instance.CHEAT_AddFood(1);
+            R.EndDay();
+            Play.Do("press Recap/nextDayButton");
+            keys[day] = DialogueManager.Instance.currentDialogueData.key;
+            Play.Do("press DialogueBox/panel/nextButton", "wait 3");
+        }
+        Assert.Equal(new[] { "Dialogues/HungryCrew_0", "Dialogues/Default_0", "Dialogues/HungryCrew_0" }, keys);
+    }
+
+    [Fact]
+    public void OvertimeFinishesOnlyWorkPastTheThresholdUnlessTheUnitMayWorkOvertime()
+    {
+        Play.NewGame();
+        GameManager.Instance.CHEAT_AddDayDuration(-28.2f);
+        InteractableDynamic[] tasks = { Play.Piece<InteractableDynamic>(6, 4), Play.Piece<InteractableDynamic>(5, 1),
+            Play.Piece<InteractableMultiple>(4, 2).interactables[1], Play.Piece<InteractableDynamic>(0, 4) };
+        // Bo (may work overtime) the rock; Cy the tree; Ada the ruins' clearing; Dan walks to the bush.
+        Play.Do("key ctrl+F1", R.Select(1), "click 6 4", R.Confirm, R.Select(2), "click 5 1", R.Confirm, "click 4 1",
+            R.Select(0), "click 4 2", "press TaskPanel/confirmSecondButton", R.Select(3), "click 0 4", R.Confirm, "click 1 2",
+            "press HUD/startDayButton");
+        Assert.Equal(new[] { UnitState.Interacting, UnitState.Interacting, UnitState.Interacting, UnitState.Moving }, LastStatesOfTheDay());
+        R.Until(GamePhase.Evening);
+        Assert.Equal(new[] { InteractableState.Done, InteractableState.Done, InteractableState.Waiting, InteractableState.Waiting },
+            tasks.Select(task => task.state));
+    }
+
+    [Theory]
+    [InlineData(3, 3, 3f, true)]
+    [InlineData(7, 0, 5f, false)]
+    public void OvertimeCarriesToTheShipOnlyOnAShortPath(int x, int z, float day, bool delivered)
+    {
+        Play.NewGame();
+        GameManager.Instance.CHEAT_AddDayDuration(day - 30);
+        Play.Do(R.Select(0), $"click {x} {z}", R.Confirm, "click 1 2", "press HUD/startDayButton");
+        Assert.Equal(UnitState.Moving, LastStatesOfTheDay()[0]);
+        Assert.NotNull(Play.Unit(0).carriedResource);
+        R.Until(GamePhase.EndOfDay);
+        Assert.Equal(!delivered, Object.FindObjectsOfType<InteractableDroppedResource>().Any());
+    }
+
+    [Fact]
+    public void AbilityMultipliersAreUndoneWhenTheyEnd()
+    {
+        Play.NewGame();
+        var workshop = Play.Piece<InteractableCraftPlant>(6, 1);
+        Unit bo = Play.Unit(1);
+        Play.Do(R.Select(1), "click 5 5", R.Confirm, "click 6 4", R.Confirm, R.Select(2), "click 5 1", R.Confirm, "click 6 1", R.Confirm,
+            R.Select(0), "click 2 4", R.Confirm, "press HUD/startDayButton");
+        // Bo's weeds combo is undone when he turns to the rock; his own rock modifier stays.
+        for (int i = 0; i < 300 && !(bo.state == UnitState.Interacting && bo.currentGameAction.interactable.name == "Rock"); i++) Play.Do("wait 0.034");
+        Assert.Equal(1f, bo.currentInteractableSpeedModifiers[kinds["Weeds"]]);
+        Assert.Equal(0.7f, bo.currentInteractableSpeedModifiers[kinds["Rock"]]);
+        // Cy's faster craft lasts one craft; the speed boosts of the morning's contacts have run out.
+        R.Until(GamePhase.EndOfDay);
+        Assert.True(workshop.ghostResources[0].isResourceDropped);
+        Assert.Equal(1f, workshop.nextCraftingSpeedMultiplier);
+        Assert.All(CrewManager.Instance.units.Take(3), unit => Assert.Equal(2f, unit.unitMovements.aiPath.maxSpeed));
+    }
+}
