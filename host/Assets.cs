@@ -1,3 +1,4 @@
+// The host example (a stand-in for Unity's editor, scenes and player input, not part of the game): the game's assets (ScriptableObjects) built in code.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,3 +1,4 @@
+// The host example (a stand-in for Unity's editor, scenes and player input, not part of the game): the frame loop and typed input.
 using System;
 using System.Globalization;
 using System.IO;

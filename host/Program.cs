@@ -1,3 +1,4 @@
+// The host example (a stand-in for Unity's editor, scenes and player input, not part of the game): the start: options and standard input.
 using System;
 
 /// <summary>

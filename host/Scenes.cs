@@ -1,3 +1,4 @@
+// The host example (a stand-in for Unity's editor, scenes and player input, not part of the game): the bootstrap and meta scenes built in code, with their inspector wiring.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

@@ -1,3 +1,4 @@
+// The host example (a stand-in for Unity's editor, scenes and player input, not part of the game): the 'screen' printout of what a player would see.
 using System;
 using System.Linq;
 using TMPro;

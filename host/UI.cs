@@ -1,3 +1,4 @@
+// The host example (a stand-in for Unity's editor, scenes and player input, not part of the game): helpers that build UI objects and find them by path.
 using System;
 using System.Linq;
 using System.Reflection;

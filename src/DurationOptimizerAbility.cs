@@ -17,9 +17,9 @@ public class DurationOptimizerAbility : UnitAbility
     private void ResetCombo()
     {
         // Restores the modifier that was in place before the combo began.
-        _currentCombo = 0;
-        if (_lastInteractableInteracted)
+        if (_currentCombo > 0 && _lastInteractableInteracted)
             _unit.currentInteractableSpeedModifiers[_lastInteractableInteracted] = _previousMultiplier;
+        _currentCombo = 0;
         _lastInteractableInteracted = null;
         _previousMultiplier = 1;
     }

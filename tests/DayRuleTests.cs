@@ -11,8 +11,6 @@ public class DayRuleTests
 {
     private static UnitState[] States => CrewManager.Instance.units.Take(CrewManager.Instance.availableUnitCount).Select(unit => unit.state).ToArray();
 
-    private static void Swap(string button) => Play.Do("toggle HUD/swapModeToggle on", button, "toggle HUD/swapModeToggle off");
-
     /// <summary>Runs the day frame by frame; the units' states in its last frame.</summary>
     private static UnitState[] LastStatesOfTheDay()
     {
@@ -26,36 +24,28 @@ public class DayRuleTests
     }
 
     [Fact]
-    public void OutsideCrewEatsFirstAndTheHungrySkipTheDay()
+    public void HungryUnitsCannotBeSelectedAndSkipTheDay()
     {
         Play.NewGame();
-        GameManager.Instance.RemoveResource(ResourceType.Food, 1);
-        Swap(R.Select(0));
-        Assert.True(Play.Unit(0).isInsideShip);
+        GameManager.Instance.RemoveResource(ResourceType.Food, 2);
         R.EndDay();
-        Assert.Equal(new[] { UnitState.Hungry, UnitState.WaitingForDay, UnitState.WaitingForDay }, States);
+        Assert.Equal(new[] { UnitState.WaitingForDay, UnitState.Hungry, UnitState.Hungry }, States);
         R.NextDay();
-        Swap("press Ship/shipSlot0/mainButton");
-        Assert.False(Play.Unit(0).isInsideShip);
-        Play.Do(R.Select(0), "click 2 0");
+        Play.Do(R.Select(1), "click 4 0");
         Assert.Null(BoardControllerManager.Instance.currentSelectedUnit);
-        // The day ends without the hungry unit, which never starts it; with no food left nobody eats, and the recap
-        // offers no next day.
-        Play.Do("press HUD/startDayButton", "wait 0.2");
-        Assert.Equal(GamePhase.EndOfDay, GameManager.Instance.currentPhase);
-        Assert.Equal(UnitState.Hungry, Play.Unit(0).state);
-        R.Until(GamePhase.Evening);
-        Assert.All(States, state => Assert.Equal(UnitState.Hungry, state));
-        Assert.False(Object.FindObjectOfType<RecapInterface>().nextDayButton.interactable);
+        // The day ends, before its time is up, once Ada is back: the hungry ones never start it.
+        Play.Do(R.Select(0), "click 2 4", R.Confirm, "press HUD/startDayButton");
+        R.Until(GamePhase.EndOfDay);
+        Assert.Equal(new[] { UnitState.DoneForTheDay, UnitState.Hungry, UnitState.Hungry }, States);
+        Assert.True(GameManager.Instance.timer.currentTime > 0);
     }
 
     [Fact]
     public void EveningDialogueFollowsTheFirstFlagAndFallsBackWhileOnCooldown()
     {
         Play.NewGame();
-        GameManager.Instance.RemoveResource(ResourceType.Food, 1);
-        Swap(R.Select(0));
-        // Every evening someone is hungry (food for one unit from the second day on); the hungry flag comes before the
+        GameManager.Instance.RemoveResource(ResourceType.Food, 2);
+        // Every evening someone is hungry (food for one unit each day); the hungry flag comes before the
         // low food and the neutral impact ones. Its one dialogue rests for two day changes.
         string[] keys = new string[3];
         for (int day = 0; day < 3; day++)
@@ -86,17 +76,22 @@ public class DayRuleTests
             tasks.Select(task => task.state));
     }
 
+    /// <summary>
+    /// Ada carries the wreck's ship piece towards the ship when the day ends: five path points left (the threshold of
+    /// three, widened by one and by two for the ship) go on, six do not.
+    /// </summary>
     [Theory]
-    [InlineData(3, 3, 3f, true)]
-    [InlineData(7, 0, 5f, false)]
-    public void OvertimeCarriesToTheShipOnlyOnAShortPath(int x, int z, float day, bool delivered)
+    [InlineData(5.4f, true)]
+    [InlineData(4.8f, false)]
+    public void OvertimeCarriesToTheShipOnlyOnAShortPath(float day, bool delivered)
     {
         Play.NewGame();
         GameManager.Instance.CHEAT_AddDayDuration(day - 30);
-        Play.Do(R.Select(0), $"click {x} {z}", R.Confirm, "click 1 2", "press HUD/startDayButton");
+        Play.Do(R.Select(0), "click 7 0", R.Confirm, "click 1 2", "press HUD/startDayButton");
         Assert.Equal(UnitState.Moving, LastStatesOfTheDay()[0]);
-        Assert.NotNull(Play.Unit(0).carriedResource);
+        Assert.Equal(shipPiece, Play.Unit(0).carriedResource);
         R.Until(GamePhase.EndOfDay);
+        Assert.Equal(delivered, GameManager.Instance.shipPiecesObtainedInThisArea.Count == 1);
         Assert.Equal(!delivered, Object.FindObjectsOfType<InteractableDroppedResource>().Any());
     }
 
@@ -106,16 +101,23 @@ public class DayRuleTests
         Play.NewGame();
         var workshop = Play.Piece<InteractableCraftPlant>(6, 1);
         Unit bo = Play.Unit(1);
-        Play.Do(R.Select(1), "click 5 5", R.Confirm, "click 6 4", R.Confirm, R.Select(2), "click 5 1", R.Confirm, "click 6 1", R.Confirm,
-            R.Select(0), "click 2 4", R.Confirm, "press HUD/startDayButton");
+        // Ada cuts the wood that Cy takes to the workshop; Bo weeds then breaks the rock. Ada and Bo touch on their way.
+        Play.Do(R.Select(0), "click 5 1", R.Confirm, "click 3 2", R.Select(2), "click 3 2", R.Confirm, "click 6 1", R.Confirm,
+            R.Select(1), "click 5 5", R.Confirm, "click 6 4", R.Confirm, "press HUD/startDayButton", "wait 0.5");
+        Assert.Equal(4f, bo.unitMovements.aiPath.maxSpeed);
         // Bo's weeds combo is undone when he turns to the rock; his own rock modifier stays.
         for (int i = 0; i < 300 && !(bo.state == UnitState.Interacting && bo.currentGameAction.interactable.name == "Rock"); i++) Play.Do("wait 0.034");
         Assert.Equal(1f, bo.currentInteractableSpeedModifiers[kinds["Weeds"]]);
         Assert.Equal(0.7f, bo.currentInteractableSpeedModifiers[kinds["Rock"]]);
-        // Cy's faster craft lasts one craft; the speed boosts of the morning's contacts have run out.
+        // Cy's faster craft lasts one craft; the boost of the contact has run out.
         R.Until(GamePhase.EndOfDay);
         Assert.True(workshop.ghostResources[0].isResourceDropped);
         Assert.Equal(1f, workshop.nextCraftingSpeedMultiplier);
         Assert.All(CrewManager.Instance.units.Take(3), unit => Assert.Equal(2f, unit.unitMovements.aiPath.maxSpeed));
+        // A new day without a combo leaves Bo's own rock modifier as it is.
+        R.EndDay();
+        R.NextDay();
+        Play.Do("press HUD/startDayButton");
+        Assert.Equal(0.7f, bo.currentInteractableSpeedModifiers[kinds["Rock"]]);
     }
 }

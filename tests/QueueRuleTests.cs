@@ -40,8 +40,8 @@ public class QueueRuleTests
         Play.Do(R.Select(1), "click 5 5", R.Confirm);
         GameAction action = Assert.Single(R.Queue(1));
         // The clicked member goes first and its neighbour second.
-        Play.Do("click 7 5");
-        Assert.Equal(new[] { weeds[2], weeds[1], weeds[0] }, action.interactables);
+        Play.Do("click 6 5");
+        Assert.Equal(new[] { weeds[1], weeds[2], weeds[0] }, action.interactables);
         Play.Do("press TaskPanel/cancelButton");
         Assert.Empty(R.Queue(1));
         Assert.All(weeds, piece => Assert.Empty(piece.unitsQueueing));
