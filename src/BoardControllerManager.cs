@@ -133,10 +133,10 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
             return true;
         }
 
-        // An empty legal list allows everything; otherwise the element is rejected only when its
+        // An empty legal list allows everything; otherwise the element is accepted only when its
         // exact pair is listed.
-        if (legalSelections.Count <= 0 || legalSelections.All(selection =>
-                selection.Item1 != element || selection.Item2 != selection_type)) return false;
+        if (legalSelections.Count <= 0 || legalSelections.Any(selection =>
+                selection.Item1 == element && selection.Item2 == selection_type)) return false;
         Debug.LogWarning($"{element.gameObject} is not legal selection ({selection_type})");
         return true;
     }

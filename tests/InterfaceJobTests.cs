@@ -19,7 +19,7 @@ public class InterfaceJobTests
         Play.Do("press Menu/startButton", "wait 3", "press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8");
         foreach (var (action, step) in new[]
                  {
-                     ("press OnBoardingCanvas/nextInstructionButton", "1 - SelectUnit"), ("press CrewList/crewButton0/mainButton", "2 - SelectTask"),
+                     ("press OnBoardingCanvas/nextInstructionButton", "1 - SelectUnit"), ("click 1 0", "2 - SelectTask"),
                      ("click 4 2", null), ("click 3 1", "3 - ConfirmTask"), ("press TaskPanel/confirmButton", "4 - StartDay"),
                  })
         {
