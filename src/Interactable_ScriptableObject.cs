@@ -4,7 +4,6 @@ using UnityEngine;
 /// <summary>
 /// The asset name is the key it is saved under.
 /// </summary>
-[CreateAssetMenu(fileName = "NewInteractable", menuName = "Drone Explorers/Interactable")]
 public class Interactable_ScriptableObject : ScriptableObject_Base
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "NewLevel", menuName = "Drone Explorers/Level")]
 public class Level_ScriptableObject : ScriptableObject_Base
 {
     public Zone_ScriptableObject linkedZone;

@@ -3,7 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Colours by time of day, evaluated from 0 to 1.
 /// </summary>
-[CreateAssetMenu(fileName = "NewLightingPreset", menuName = "Drone Explorers/Lighting Preset")]
 public class LightingPreset_ScriptableObject : ScriptableObject_Base
 {
     public Gradient ambientColor;

@@ -1,7 +1,6 @@
 using I2.Loc;
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "NewResource", menuName = "Drone Explorers/Resource")]
 public class Resource_ScriptableObject : ScriptableObject_Base
 {
     public ResourceType resourceType;

@@ -1,6 +1,3 @@
-using UnityEngine;
-
-[CreateAssetMenu(fileName = "NewUnitAttribute", menuName = "Drone Explorers/Unit Attribute")]
 public class UnitAttribute_ScriptableObject : ScriptableObject_Base
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "NewUnit", menuName = "Drone Explorers/Unit")]
 public class Unit_ScriptableObject : ScriptableObject_Base
 {
     /// <summary>

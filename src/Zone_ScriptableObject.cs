@@ -4,7 +4,6 @@ using UnityEngine;
 /// <summary>
 /// Loaded through the Addressables label "Zone".
 /// </summary>
-[CreateAssetMenu(fileName = "NewZone", menuName = "Drone Explorers/Zone")]
 public class Zone_ScriptableObject : ScriptableObject_Base
 {
     /// <summary>
