@@ -63,8 +63,6 @@ namespace UnityEngine.AddressableAssets
     {
         [SerializeField] private string _key;
 
-        public AssetReference() { }
-
         public AssetReference(string guid) => _key = guid;
 
         public virtual object RuntimeKey => _key;

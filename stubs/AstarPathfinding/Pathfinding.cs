@@ -33,14 +33,10 @@ namespace Pathfinding
 
         public Vector3 destination { get; set; } = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
         public bool hasPath => float.IsFinite(destination.x);
-        public bool pathPending => false;
         public float remainingDistance => hasPath ? Flat(destination - transform.position).magnitude : float.PositiveInfinity;
         public bool reachedDestination => remainingDistance <= endReachedDistance;
-        public bool reachedEndOfPath => reachedDestination;
 
         public void SearchPath() { }
-
-        public void Teleport(Vector3 newPosition, bool clearPath = true) => transform.position = newPosition;
 
         /// <summary>The current position, then points one unit apart towards the destination, then the destination.</summary>
         public void GetRemainingPath(List<Vector3> buffer, out bool stale)

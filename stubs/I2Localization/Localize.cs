@@ -45,13 +45,5 @@ namespace I2.Loc
         public bool _IsGlobalManager;
 
         public string GetParameterValue(string ParamName) => _Params.Find(param => param.Name == ParamName).Value;
-
-        public void SetParameterValue(string ParamName, string ParamValue, bool localize = true)
-        {
-            _Params.RemoveAll(param => param.Name == ParamName);
-            _Params.Add(new ParamValue { Name = ParamName, Value = ParamValue });
-            Localize localize_component = GetComponent<Localize>();
-            if (localize && localize_component) localize_component.OnLocalize();
-        }
     }
 }

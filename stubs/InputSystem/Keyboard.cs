@@ -73,7 +73,6 @@ namespace UnityEngine.InputSystem.Controls
 
         public virtual bool isPressed => pressed;
         public virtual bool wasPressedThisFrame => pressed && changeFrame == Time.frameCount;
-        public virtual bool wasReleasedThisFrame => !pressed && changeFrame == Time.frameCount;
     }
 
     public class KeyControl : ButtonControl { }
@@ -91,6 +90,5 @@ namespace UnityEngine.InputSystem.Controls
 
         public override bool isPressed => _left.isPressed || _right.isPressed;
         public override bool wasPressedThisFrame => _left.wasPressedThisFrame && !_right.isPressed || _right.wasPressedThisFrame && !_left.isPressed;
-        public override bool wasReleasedThisFrame => (_left.wasReleasedThisFrame || _right.wasReleasedThisFrame) && !isPressed;
     }
 }

@@ -14,16 +14,12 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    public class TextMeshPro : TMP_Text { }
-
     public class TMP_Dropdown : Selectable
     {
         [Serializable]
         public class OptionData
         {
             public string text;
-
-            public OptionData() { }
 
             public OptionData(string text) => this.text = text;
         }

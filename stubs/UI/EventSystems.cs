@@ -35,8 +35,5 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem event_system) : base(event_system) { }
     }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject { get; set; }
-    }
+    public struct RaycastResult { }
 }

@@ -7,23 +7,20 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class SerializeReference : Attribute { }
     public class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) => this.header = header; }
+    public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) => this.tooltip = tooltip; }
+    public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Class, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() => height = 8f; public SpaceAttribute(float height) => this.height = height; }
+    public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } }
     [AttributeUsage(AttributeTargets.Field)]
-    public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)]
-    public class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) => this.min = min; }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    public class MinAttribute : PropertyAttribute { public MinAttribute(float min) { } }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class)]
-    public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 
     /// <summary>Orders Awake/OnEnable within a batch and Start/Update/LateUpdate each frame (lower first).</summary>
     [AttributeUsage(AttributeTargets.Class)]

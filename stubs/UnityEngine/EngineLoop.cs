@@ -80,8 +80,6 @@ namespace UnityEngine
             QualitySettings.Reset();
             RenderSettings.ambientLight = Color.black;
             RenderSettings.fogColor = Color.gray;
-            AudioListener.volume = 1f;
-            AudioListener.pause = false;
             Resetting?.Invoke();
         }
 

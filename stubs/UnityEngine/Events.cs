@@ -7,10 +7,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
-    public abstract class UnityEventBase
-    {
-        public abstract void RemoveAllListeners();
-    }
+    public abstract class UnityEventBase { }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
@@ -18,7 +15,6 @@ namespace UnityEngine.Events
         UnityAction _calls;
         public void AddListener(UnityAction call) => _calls += call;
         public void RemoveListener(UnityAction call) => _calls -= call;
-        public override void RemoveAllListeners() => _calls = null;
         public void Invoke() => _calls?.Invoke();
     }
 
@@ -27,8 +23,6 @@ namespace UnityEngine.Events
     {
         UnityAction<T0> _calls;
         public void AddListener(UnityAction<T0> call) => _calls += call;
-        public void RemoveListener(UnityAction<T0> call) => _calls -= call;
-        public override void RemoveAllListeners() => _calls = null;
         public void Invoke(T0 arg0) => _calls?.Invoke(arg0);
     }
 }

@@ -25,9 +25,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; set; }
-        public Vector3 point { get; set; }
         public float distance { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public class Physics
@@ -72,7 +70,7 @@ namespace UnityEngine
                 {
                     if (found && d == best) continue;
                     best = d; found = true;
-                    hitInfo = new RaycastHit { collider = box, distance = d, point = origin + dir * d };
+                    hitInfo = new RaycastHit { collider = box, distance = d };
                 }
             return found;
         }
@@ -84,7 +82,7 @@ namespace UnityEngine
             var hits = new List<RaycastHit>();
             foreach (BoxCollider box in Boxes(layerMask))
                 if (Hit(box, origin, dir, radius) is float d && d <= maxDistance)
-                    hits.Add(new RaycastHit { collider = box, distance = d, point = origin + dir * d });
+                    hits.Add(new RaycastHit { collider = box, distance = d });
             int n = 0;
             foreach (RaycastHit h in hits.OrderBy(h => h.distance).Take(results.Length)) results[n++] = h;
             return n;

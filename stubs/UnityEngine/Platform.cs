@@ -34,13 +34,10 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => _values[key] = value;
         public static void SetFloat(string key, float value) => _values[key] = value;
-        public static void SetString(string key, string value) => _values[key] = value;
         public static int GetInt(string key, int defaultValue = 0) => _values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => _values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => _values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => _values.ContainsKey(key);
         public static void DeleteKey(string key) => _values.Remove(key);
-        public static void DeleteAll() => _values.Clear();
 
         public static void Save()
         {
@@ -107,9 +104,7 @@ namespace UnityEngine
         static void Write(string level, object message) =>
             Console.WriteLine(FormattableString.Invariant($"[{Time.time:0.00}] {level}: {message ?? "Null"}"));
         public static void Log(object message) => Write("Log", message);
-        public static void Log(object message, Object context) => Write("Log", message);
         public static void LogWarning(object message) => Write("Warning", message);
-        public static void LogWarning(object message, Object context) => Write("Warning", message);
         public static void LogError(object message) => Write("Error", message);
         public static void LogError(object message, Object context) => Write("Error", message);
         public static void LogException(Exception exception) => Write("Error", exception);
@@ -120,7 +115,6 @@ namespace UnityEngine
     {
         static System.Random _random = new System.Random(0);
         public static void InitState(int seed) => _random = new System.Random(seed);
-        public static float value => (float)_random.NextDouble();
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)_random.NextDouble() * (maxInclusive - minInclusive);
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : _random.Next(minInclusive, maxExclusive);
     }

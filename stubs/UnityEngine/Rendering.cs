@@ -21,11 +21,8 @@ namespace UnityEngine
             name = source.name;
             foreach (var p in source._properties) _properties[p.Key] = p.Value;
         }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string name, Color value) => _properties[name] = value;
-        public Color GetColor(string name) => _properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
         public void SetFloat(string name, float value) => _properties[name] = value;
-        public float GetFloat(string name) => _properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
     }
 
     /// <summary>material/materials give this renderer its own copies on first use; shared ones are the assets.</summary>
@@ -33,7 +30,6 @@ namespace UnityEngine
     {
         Material[] _materials = new Material[1];
         [NonSerialized] readonly HashSet<Material> _owned = new HashSet<Material>();
-        public bool enabled { get; set; } = true;
 
         public Material sharedMaterial { get => _materials.Length > 0 ? _materials[0] : null; set => sharedMaterials = new[] { value }; }
         public Material[] sharedMaterials { get => (Material[])_materials.Clone(); set => _materials = (Material[])value.Clone(); }
@@ -64,15 +60,11 @@ namespace UnityEngine
     {
         Vector3[] _positions = new Vector3[0];
         public int positionCount { get => _positions.Length; set => Array.Resize(ref _positions, value); }
-        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-        public Vector3 GetPosition(int index) => _positions[index];
-        public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < _positions.Length; i++) _positions[i] = positions[i]; }
     }
 
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
     }
 
     public class RenderSettings
@@ -140,11 +132,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys { get; set; }
         public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float s = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
-        }
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
             new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
@@ -169,11 +156,7 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
         public bool keepAnimatorStateOnDisable { get; set; }
         public void SetBool(string name, bool value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is true;
         public void SetTrigger(string name) => _parameters[name] = true;
-        public void ResetTrigger(string name) => _parameters[name] = false;
-        public void SetFloat(string name, float value) => _parameters[name] = value;
-        public float GetFloat(string name) => _parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
     }
 
     public class Sprite : Object { }
@@ -195,7 +178,6 @@ namespace UnityEngine
     {
         static int _level;
         static readonly Rendering.RenderPipelineAsset[] _pipelines = new Rendering.RenderPipelineAsset[2];
-        public static string[] names => new[] { "Normal", "High" };
         public static int GetQualityLevel() => _level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => _level = Mathf.Clamp(index, 0, _pipelines.Length - 1);
         public static Rendering.RenderPipelineAsset renderPipeline { get => _pipelines[_level]; set => _pipelines[_level] = value; }
