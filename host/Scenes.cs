@@ -271,6 +271,10 @@ public static class HostScenes
         var ui = Add<InGameUIManager>("InGameUIManager", managers);
         (ui.logBook, ui.allPanelsCanvasGroup, ui.pauseMenuInterface, ui.endingInterface, ui.confirmationPopUpInterface) = (log_book, all_panels, pause, ending, popup);
 
+        // The task buttons are shown while a task is chosen or waits for its follow-up.
+        task_panel.gameObject.SetActive(false);
+        ui.StateChanged += state => task_panel.gameObject.SetActive(state is InGameUIState.InteractableSelected or InGameUIState.WaitingForFollowUpTask);
+
         // The ship slots show, in order, the units inside the ship.
         crew_manager.UnitsInShipValueChanged += () =>
         {
