@@ -171,6 +171,8 @@ public class FlowJobTests
         // One food left: Bo outside eats before Ada in the ship (index order would feed Ada).
         Assert.Equal((1, 0), (CrewManager.Instance.foodConsumedToday, Food));
         Assert.Equal(new[] { UnitState.Hungry, UnitState.WaitingForDay, UnitState.Hungry }, Enumerable.Range(0, 3).Select(i => Play.Unit(i).state));
+        // The recap counts from this morning's food.
+        Assert.Equal("1", Find<RecapFoodInterface>().previousDayFoodAmountText.text);
     }
 
     [Fact]

@@ -64,6 +64,8 @@ public class InterfaceJobTests
         Assert.Equal(0.5f, Time.timeScale);
         Play.Do("press HUD/pauseButton", Unlock, "press PauseMenu/cheatButton", "press CheatPanel/increaseFoodCountButton");
         Assert.Equal(4, GameManager.Instance.resourceInventory.GetResourceAmount(ResourceType.Food));
+        Play.Do("press CheatPanel/decreaseUnitCountButton");
+        Assert.Equal(3, CrewManager.Instance.availableUnitCount);
     }
 
     [Fact]
