@@ -230,7 +230,7 @@ public static class HostScenes
         Fill(entries);
 
         var log_book = Add<LogBookInterface>("LogBook", overlay);
-        logbook_button.onClick.AddListener(() => log_book.gameObject.SetActive(true));
+        logbook_button.onClick.AddListener(() => Singleton<InGameUIManager>.Instance.state = InGameUIState.LogBook);
         log_book.backButton = Button("backButton", log_book.transform, "UI/Back", log_book.Button_OnGoBackClicked);
         Button("encyclopediaButton", log_book.transform, "UI/Encyclopedia", log_book.Button_OnEncyclopediaOpened);
         Button("ecologicalImpactButton", log_book.transform, "UI/EcologicalImpact", log_book.Button_OnEcologicalImpactClicked);

@@ -43,7 +43,6 @@ public static class HostUI
     public static Button Button(string name, Transform parent, string term, UnityAction on_click = null, bool active = true)
     {
         var button = Add<Button>(name, parent, active);
-        button.targetGraphic = button.gameObject.AddComponent<Image>();
         if (term != null) Label("label", button.transform, term);
         if (on_click != null) button.onClick.AddListener(on_click);
         return button;
@@ -78,7 +77,6 @@ public static class HostUI
                 {
                     Type made = field_type == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : field_type;
                     Component child = Go(field.Name, component.transform).AddComponent(made);
-                    if (child is Button button) button.targetGraphic = button.gameObject.AddComponent<Image>();
                     if (made.Assembly == typeof(GameManager).Assembly) Fill(child);
                     field.SetValue(component, child);
                 }

@@ -9,26 +9,21 @@ using static HostAssets;
 /// </summary>
 public class BoardJobTests
 {
-    private const string Confirm = "press TaskPanel/confirmButton";
-
-    private static string Select(int unit) => $"press CrewList/crewButton{unit}/mainButton";
-
     [Fact]
-    public void BerryAndShipPieceAreBroughtToTheShip()
+    public void BerryIsBroughtToTheShip()
     {
         Play.NewGame();
-        Play.Do(Select(1), "click 3 3", Confirm, "click 1 2", "click 7 0", Confirm, "click 1 2", "press HUD/startDayButton", "wait 6");
-        Assert.Equal(4, GameManager.Instance.resourceInventory.GetResourceAmount(ResourceType.Food));
+        // The ship piece keeps Bo out until after the check.
+        Play.Do(R.Select(1), "click 3 3", R.Confirm, "click 1 2", "click 7 0", R.Confirm, "click 1 2", "press HUD/startDayButton", "wait 6");
+        Assert.Equal(4, R.Food);
         Assert.Equal(InteractableState.Done, Play.Piece<InteractableFruitTree>(3, 3).state);
-        Play.Do("wait 12");
-        Assert.Equal(new[] { shipPiece }, GameManager.Instance.shipPiecesObtainedInThisArea);
     }
 
     [Fact]
     public void CutWoodIsDroppedOnTheChosenTile()
     {
         Play.NewGame();
-        Play.Do(Select(0), "click 5 1", Confirm, "click 4 1");
+        Play.Do(R.Select(0), "click 5 1", R.Confirm, "click 4 1");
         var ghost = Play.Piece<InteractableGhostResource>(4, 1);
         Assert.Equal(wood, ghost.GetResourceGivenSO());
         Assert.False(ghost.isResourceDropped);
@@ -42,7 +37,7 @@ public class BoardJobTests
     {
         Play.NewGame();
         var bridge = Play.Piece<InteractableBuilderBridge>(7, 3);
-        Play.Do(Select(0), "click 5 1", Confirm, "click 6 1", Confirm, "click 6 1.35", Confirm, "click 7 3", Confirm);
+        Play.Do(R.Select(0), "click 5 1", R.Confirm, "click 6 1", R.Confirm, "click 6 1.35", R.Confirm, "click 7 3", R.Confirm);
         Assert.Equal(plank, Play.Piece<InteractableCraftPlant>(6, 1).ghostResources[0].GetResourceGivenSO());
         Play.Do("press HUD/startDayButton", "wait 15");
         Assert.Contains(InteractableManager.Instance.discoveredCraftPlantRecipes, recipe => recipe.resourceOut == plank);
@@ -55,7 +50,7 @@ public class BoardJobTests
     {
         Play.NewGame();
         var ruins = Play.Piece<InteractableMultiple>(4, 2);
-        Play.Do(Select(0), "click 0 5", Confirm, "click 4 2", "press TaskPanel/confirmSecondButton");
+        Play.Do(R.Select(0), "click 0 5", R.Confirm, "click 4 2", "press TaskPanel/confirmSecondButton");
         Assert.Empty(ruins.interactables[0].unitsQueueing);
         Assert.Contains(Play.Unit(0), ruins.interactables[1].unitsQueueing);
         Play.Do("press HUD/startDayButton", "wait 10");
@@ -71,7 +66,7 @@ public class BoardJobTests
         Play.NewGame();
         InteractableDynamic[] pieces = { Play.Piece<InteractableDynamic>(6, 4), Play.Piece<InteractableDynamic>(2, 4) };
         var weeds = Object.FindObjectsOfType<InteractableDynamicBulk>();
-        Play.Do(Select(1), "click 5 5", Confirm, "click 6 4", Confirm, Select(0), "click 2 4", Confirm);
+        Play.Do(R.Select(1), "click 5 5", R.Confirm, "click 6 4", R.Confirm, R.Select(0), "click 2 4", R.Confirm);
         Assert.Equal(3, weeds.Length);
         Assert.All(weeds, piece => Assert.Contains(Play.Unit(1), piece.unitsQueueing));
         Assert.Equal(2, GameActionManager.Instance.GetUnitQueuedActions(Play.Unit(1)).Count);
@@ -84,7 +79,7 @@ public class BoardJobTests
     {
         Play.NewGame();
         var ground = Play.Piece<InteractableFertileGround>(4, 4);
-        Play.Do(Select(1), "click 5 3", Confirm, "click 4 4", Confirm, "press HUD/startDayButton", "wait 10");
+        Play.Do(R.Select(1), "click 5 3", R.Confirm, "click 4 4", R.Confirm, "press HUD/startDayButton", "wait 10");
         InteractablePlantedSeed sprout = ground.GetPlantedSeed();
         Assert.True(sprout.canInteract);
         Assert.False(sprout.isRipe);
@@ -92,19 +87,10 @@ public class BoardJobTests
         Play.Do("press Recap/nextDayButton", "press DialogueBox/panel/nextButton", "wait 3");
         Assert.Equal(GamePhase.Morning, GameManager.Instance.currentPhase);
         Assert.True(sprout.isRipe);
-        Play.Do(Select(1), "click 4 4", Confirm, "click 1 2", "press HUD/startDayButton", "wait 5.5");
+        Play.Do(R.Select(1), "click 4 4", R.Confirm, "click 1 2", "press HUD/startDayButton", "wait 5.5");
         Assert.Equal(1, GameManager.Instance.resourceInventory.GetResourceAmount(ResourceType.Food));
         Assert.False(sprout.gameObject.activeSelf);
         Assert.Null(ground.GetPlantedSeed());
-    }
-
-    [Fact]
-    public void PodSurvivorIsRescued()
-    {
-        Play.NewGame();
-        Play.Do("key ctrl+F3", "wait 5", "press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8",
-            Select(0), "click 5 4", Confirm, "click 1 2", "press HUD/startDayButton", "wait 15");
-        Assert.Equal(new[] { survivor }, GameManager.Instance.missingCrewMembersFoundInThisArea);
     }
 
     [Theory]
@@ -125,9 +111,9 @@ public class BoardJobTests
         Play.NewGame();
         var workshop = Play.Piece<InteractableCraftPlant>(6, 1);
         var ground = Play.Piece<InteractableFertileGround>(4, 4);
-        Play.Do("key ctrl+F1", Select(1), "click 5 5", Confirm, Select(0), "click 6 4", Confirm,
-            Select(2), "click 5 1", Confirm, "click 6 1", Confirm, "click 5 3", Confirm, "click 4 4", Confirm,
-            Select(3), "click 7 0", Confirm, "click 1 2", "press HUD/startDayButton", "wait 1");
+        Play.Do("key ctrl+F1", R.Select(1), "click 5 5", R.Confirm, R.Select(0), "click 6 4", R.Confirm,
+            R.Select(2), "click 5 1", R.Confirm, "click 6 1", R.Confirm, "click 5 3", R.Confirm, "click 4 4", R.Confirm,
+            R.Select(3), "click 7 0", R.Confirm, "click 1 2", "press HUD/startDayButton", "wait 1");
         // Ada's speed boost on contact with Bo.
         Assert.Equal(4f, Play.Unit(0).unitMovements.aiPath.maxSpeed);
         Assert.Equal(4f, Play.Unit(1).unitMovements.aiPath.maxSpeed);

@@ -9,7 +9,6 @@ using Xunit;
 public class FlowJobTests
 {
     private static GameManager Game => GameManager.Instance;
-    private static int Food => Game.resourceInventory.GetResourceAmount(ResourceType.Food);
     private static int Tasks(int unit) => GameActionManager.Instance.GetUnitQueuedActions(Play.Unit(unit)).Count;
     private static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
@@ -19,18 +18,6 @@ public class FlowJobTests
         Play.Start(options);
         Play.Do("press Menu/startButton", "wait 3");
     }
-
-    /// <summary>Starts the day and waits it out, clicking through the new-entry cards, until the Evening recap.</summary>
-    private static void EndDay()
-    {
-        Play.Do("press HUD/startDayButton");
-        for (int i = 0; i < 200 && Game.currentPhase != GamePhase.Evening; i++)
-            Play.Do(Game.currentPhase == GamePhase.NewEntries ? "click 0 0" : "wait 0.5", "wait 0.1");
-        Assert.Equal(GamePhase.Evening, Game.currentPhase);
-    }
-
-    /// <summary>From the recap to the next day's Morning through the evening dialogue.</summary>
-    private static void NextDay() => Play.Do("press Recap/nextDayButton", "press DialogueBox/panel/nextButton", "wait 3");
 
     [Fact]
     public void NewGameWithoutOnboardingReachesMorningInTheValley()
@@ -44,7 +31,7 @@ public class FlowJobTests
             Assert.Equal(new Vector3(2 + i, 0, 0), Play.Unit(i).transform.position);
         }
         Assert.False(Play.Unit(3).gameObject.activeSelf);
-        Assert.Equal(3, Food);
+        Assert.Equal(3, R.Food);
     }
 
     [Fact]
@@ -55,7 +42,7 @@ public class FlowJobTests
         var onboarding = Find<OnBoardingInterface>();
         Assert.True(onboarding.speakerText.gameObject.activeInHierarchy);
         Assert.Equal(LocalizationManager.GetTranslation("OnBoarding/Welcome"), onboarding.speakerText.text);
-        Assert.Equal(0, Food);
+        Assert.Equal(0, R.Food);
     }
 
     [Fact]
@@ -76,15 +63,15 @@ public class FlowJobTests
         {
             Play.NewGame(new HostOptions { prefs = prefs });
             Play.Do("press CrewList/crewButton0/mainButton", "click 2 4", "press TaskPanel/confirmButton");
-            EndDay();
-            NextDay();
+            R.EndDay();
+            R.NextDay();
             Play.Do("key ctrl+F3", "wait 3");
-            int food = Food, score = ScoreManager.Instance.currentEcologicalScore;
+            int food = R.Food, score = ScoreManager.Instance.currentEcologicalScore;
 
             Play.Start(new HostOptions { prefs = prefs });
             Play.Do("press Menu/continueButton", "wait 3");
             Assert.Equal(2, Game.currentZoneIndex);
-            Assert.Equal(food, Food);
+            Assert.Equal(food, R.Food);
             Assert.Equal(score, ScoreManager.Instance.currentEcologicalScore);
             Assert.Contains("Pollution", InteractableManager.Instance.discoveredInteractables.Select(i => i.name));
         }
@@ -161,15 +148,15 @@ public class FlowJobTests
     {
         Play.NewGame();
         Play.Do("press CrewList/crewButton2/mainButton", "click 0 4", "press TaskPanel/confirmButton", "click 1 2");
-        EndDay();
+        R.EndDay();
         // 3 food + the berry, 3 eaten.
-        Assert.Equal((3, 1), (CrewManager.Instance.foodConsumedToday, Food));
-        NextDay();
+        Assert.Equal((3, 1), (CrewManager.Instance.foodConsumedToday, R.Food));
+        R.NextDay();
         Play.Do("toggle HUD/swapModeToggle on", "press CrewList/crewButton0/mainButton", "toggle HUD/swapModeToggle off");
         Assert.True(Play.Unit(0).isInsideShip);
-        EndDay();
+        R.EndDay();
         // One food left: Bo outside eats before Ada in the ship (index order would feed Ada).
-        Assert.Equal((1, 0), (CrewManager.Instance.foodConsumedToday, Food));
+        Assert.Equal((1, 0), (CrewManager.Instance.foodConsumedToday, R.Food));
         Assert.Equal(new[] { UnitState.Hungry, UnitState.WaitingForDay, UnitState.Hungry }, Enumerable.Range(0, 3).Select(i => Play.Unit(i).state));
         // The recap counts from this morning's food.
         Assert.Equal("1", Find<RecapFoodInterface>().previousDayFoodAmountText.text);
@@ -193,8 +180,8 @@ public class FlowJobTests
     public void RecapNextDayStartsTheSecondMorning()
     {
         Play.NewGame();
-        EndDay();
-        NextDay();
+        R.EndDay();
+        R.NextDay();
         Assert.Equal((GamePhase.Morning, 2, 1), (Game.currentPhase, Game.currentDay, Game.currentDayInZone));
     }
 
@@ -203,7 +190,7 @@ public class FlowJobTests
     {
         Play.NewGame();
         Play.Do("press CrewList/crewButton1/mainButton", "click 7 0", "press TaskPanel/confirmButton", "click 1 2");
-        EndDay();
+        R.EndDay();
         Assert.True(Game.AreAllObjectivesCompleted());
         Assert.Equal("Next area", Find<RecapInterface>().nextLevelText.text);
         Play.Do("press Recap/nextLevelButton", "wait 2", "press DialogueBox/panel/nextButton", "wait 3");
@@ -215,16 +202,16 @@ public class FlowJobTests
     public void RecapRestartsTheZoneWhenEveryoneIsHungry()
     {
         Play.NewGame();
-        EndDay();
-        NextDay();
-        EndDay();
+        R.EndDay();
+        R.NextDay();
+        R.EndDay();
         var recap = Find<RecapInterface>();
         Assert.False(recap.nextDayButton.interactable);
         Assert.Equal("Restart the area", recap.nextLevelText.text);
         var ship = Find<InteractableShip>();
         Play.Do("press Recap/nextLevelButton", "wait 3");
         Assert.True(ship == null && Find<InteractableShip>() != null);
-        Assert.Equal((1, 6), (Game.currentZoneIndex, Food));
+        Assert.Equal((1, 6), (Game.currentZoneIndex, R.Food));
         Assert.All(Enumerable.Range(0, 3), i => Assert.Equal(UnitState.WaitingForDay, Play.Unit(i).state));
         Play.Do("press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8");
         Assert.Equal(GamePhase.Morning, Game.currentPhase);
@@ -236,7 +223,8 @@ public class FlowJobTests
         Play.Start(new HostOptions { dropdown = true });
         Play.Do("choose Menu/sceneSelectionDropdown 2", "press Menu/startButton", "wait 3", "press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8",
             "press CrewList/crewButton0/mainButton", "click 5 4", "press TaskPanel/confirmButton", "click 1 2");
-        EndDay();
+        R.EndDay();
+        Assert.Equal(new[] { HostAssets.survivor }, Game.missingCrewMembersFoundInThisArea);
         Assert.Equal(4, CrewManager.Instance.availableUnitCount);
         Assert.Equal("Leave the planet", Find<RecapInterface>().nextLevelText.text);
         Play.Do("press Recap/nextLevelButton");

@@ -109,8 +109,8 @@ public class InterfaceJobTests
         Play.Do("type PauseMenu/settingsPanel/masterVolume 0.5");
         Assert.True(AudioManager.Instance.mixer.GetFloat("masterVolume", out float decibels));
         Assert.Equal(-6.02f, decibels, 0.01f);
-        Assert.Equal("Resume", Shown("PauseMenu/resumeButton/label"));
+        Assert.Equal("Speed boost on contact", Shown("CrewList/crewButton0/abilityText"));
         Play.Do("choose PauseMenu/settingsPanel/languageDropdown 1");
-        Assert.Equal("Reprendre", Shown("PauseMenu/resumeButton/label"));
+        Assert.Equal("Accélère au contact", Shown("CrewList/crewButton0/abilityText"));
     }
 }

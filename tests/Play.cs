@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -40,4 +41,34 @@ public static class Play
 
     public static T Piece<T>(int x, int z) where T : InteractableBase =>
         UnityEngine.Object.FindObjectsOfType<T>().First(piece => piece.tile && piece.tile.mapCoordinates == new Vector2Int(x, z));
+}
+
+/// <summary>Input lines and phase waits shared by the tests.</summary>
+internal static class R
+{
+    public const string Confirm = "press TaskPanel/confirmButton";
+
+    public static string Select(int unit) => $"press CrewList/crewButton{unit}/mainButton";
+
+    public static List<GameAction> Queue(int unit) => GameActionManager.Instance.GetUnitQueuedActions(Play.Unit(unit));
+
+    public static int Food => GameManager.Instance.resourceInventory.GetResourceAmount(ResourceType.Food);
+
+    /// <summary>Waits (clicking through the new-entry cards) until the phase is reached.</summary>
+    public static void Until(GamePhase phase, string step = "wait 0.1")
+    {
+        for (int i = 0; i < 400 && GameManager.Instance.currentPhase != phase; i++)
+            Play.Do(GameManager.Instance.currentPhase == GamePhase.NewEntries ? "click 0 0" : step);
+        Assert.Equal(phase, GameManager.Instance.currentPhase);
+    }
+
+    /// <summary>Starts the day and waits until the recap, and one frame more for the evening's deferred checks.</summary>
+    public static void EndDay()
+    {
+        Play.Do("press HUD/startDayButton");
+        Until(GamePhase.Evening);
+        Play.Do("wait 0.1");
+    }
+
+    public static void NextDay() => Play.Do("press Recap/nextDayButton", "press DialogueBox/panel/nextButton", "wait 3");
 }
