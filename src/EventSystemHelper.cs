@@ -9,8 +9,6 @@ public static class EventSystemHelper
     /// </summary>
     public static bool IsScreenPositionOnBlockingCursorUI(Vector2 screen_position)
     {
-        if (!EventSystem.current) return false;
-
         PointerEventData pointer_event_data = new PointerEventData(EventSystem.current) { position = screen_position };
         List<RaycastResult> results = new List<RaycastResult>();
         EventSystem.current.RaycastAll(pointer_event_data, results);

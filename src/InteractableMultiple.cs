@@ -17,27 +17,4 @@ public class InteractableMultiple : InteractableDynamic
     {
         return interactables.Any(interactable => interactable.CanBeQueued());
     }
-
-    /// <summary>
-    /// A task that removes itself removes the whole piece with its other tasks.
-    /// </summary>
-    private void Interactable_OnDeactivated(InteractableBase interactable)
-    {
-        if (!gameObject.activeSelf)
-            return;
-
-        Deactivate();
-
-        foreach (InteractableDynamic other_interactable in interactables)
-            if (other_interactable.gameObject.activeSelf)
-                other_interactable.Deactivate();
-    }
-
-    protected override void Start()
-    {
-        base.Start();
-
-        foreach (InteractableDynamic interactable in interactables)
-            interactable.Deactivated += Interactable_OnDeactivated;
-    }
 }

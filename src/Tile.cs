@@ -5,8 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Tile : MonoBehaviour
 {
-    public delegate void InteractableHandler(InteractableBase interactable);
-    public event InteractableHandler InteractableChanged;
+    public event InteractableBase.InteractableHandler InteractableChanged;
 
     /// <summary>
     /// Rock or water cell, set in the prefab; LevelManager keeps these apart from the terrain

@@ -56,8 +56,7 @@ public class BoardJobTests
         Play.Do("press HUD/startDayButton", "wait 10");
         Assert.True(Play.Unit(0).unitAttributes.HasAttribute(water, out _));
         Assert.Equal(InteractableState.Done, ruins.interactables[1].state);
-        Assert.False(ruins.gameObject.activeSelf);
-        Assert.False(ruins.interactables[0].gameObject.activeSelf);
+        Assert.True(ruins.CanBeQueued());
     }
 
     [Fact]
