@@ -37,16 +37,16 @@ public class InteractableBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the board. The object is deactivated before Deactivated is raised, so a handler that
-    /// puts another piece back on the tile is not undone by this one's OnDisable.
+    /// Leaves the board: raises Deactivated, unlinks it from its tile and deactivates it.
     /// </summary>
     public virtual void Deactivate()
     {
+        Deactivated?.Invoke(this);
+
         if (IsLinkedToTile)
             tile.interactable = null;
 
-        gameObject.SetActive(false);
-        Deactivated?.Invoke(this);
         Singleton<LevelManager>.Instance.CallInteractableInitialized(this, tile, false);
+        gameObject.SetActive(false);
     }
 }

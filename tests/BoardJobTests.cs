@@ -90,6 +90,7 @@ public class BoardJobTests
         Assert.Equal(1, GameManager.Instance.resourceInventory.GetResourceAmount(ResourceType.Food));
         Assert.False(sprout.gameObject.activeSelf);
         Assert.Null(ground.GetPlantedSeed());
+        Assert.Same(ground, ground.tile.interactable);
     }
 
     [Theory]
