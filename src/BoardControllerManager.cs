@@ -322,6 +322,7 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         // follow-up click.
         if (interactable.GetResourceGivenSO())
         {
+            currentSelectedInteractable = interactable;
             currentInteractableWaitingForFollowUp = interactable;
             Singleton<GameActionManager>.Instance.EnqueueGameAction(currentSelectedUnit, interactable);
             controllerState = ControllerPhaseState.WaitingForFollowUpTask;

@@ -357,6 +357,8 @@ public class CameraManager : Singleton<CameraManager>
     {
         // Subscribed only after loading finishes, when InGameUIManager is ready.
         Singleton<InGameUIManager>.Instance.StateChanged += InGameUIManager_OnStateChanged;
+        // After the UI state's handler, so a selection's lock is set after the UI state resets it.
+        Singleton<BoardControllerManager>.Instance.ControllerStateChanged += BoardControllerManager_OnControllerStateChanged;
     }
 
     // Listeners

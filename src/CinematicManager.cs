@@ -120,6 +120,7 @@ public class CinematicManager : Singleton<CinematicManager>
         if (_playSequenceCoroutine != null)
         {
             StopCoroutine(_playSequenceCoroutine);
+            _playSequenceCoroutine = null;
         }
         
         _isInterrupted = false;

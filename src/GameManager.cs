@@ -419,6 +419,8 @@ public class GameManager : Singleton<GameManager>
 
 	private void LevelManager_OnLevelLoaded(Level_ScriptableObject level_scriptable)
 	{
+		_foodAmountAtLevelStart = resourceInventory.GetResourceAmount(ResourceType.Food);
+
 		void TransitionBetweenMorningDialogueAndIntroCinematic()
 		{
 			StartWaiting(() =>

@@ -105,8 +105,8 @@ public class InteractableCraftPlant : InteractableRequiringResource
 
     protected override Resource_ScriptableObject FinishInteractingWithResource()
     {
-        // The coroutine only starts here; state becomes Processing at once, before
-        // base.FinishInteractingWithResource runs.
+        // The coroutine only starts here and owns the state from now on (Processing, then
+        // Waiting), so the normal finish is not run.
         StartCoroutine(CraftCoroutine());
 
         selectionDecalProjector.gameObject.SetActive(false);
@@ -114,7 +114,7 @@ public class InteractableCraftPlant : InteractableRequiringResource
         Singleton<InteractableManager>.Instance.InteractableInteracted?.Invoke(this);
         Singleton<InteractableManager>.Instance.DiscoverInteractable(interactableSO);
 
-        return base.FinishInteractingWithResource();
+        return GetResourceGivenSO();
     }
 
     private IEnumerator CraftCoroutine()

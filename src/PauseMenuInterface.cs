@@ -22,6 +22,8 @@ public class PauseMenuInterface : MonoBehaviour
     public void OnRestartButtonClicked()
     {
         gameObject.SetActive(false);
+        Singleton<GameManager>.Instance.StopTimer();
+        Singleton<GameActionManager>.Instance.DequeueAllGameActions();
         Singleton<GameManager>.Instance.StartNextLevel();
     }
     

@@ -5,9 +5,8 @@ public class PlantDaySkipAbility : UnitAbility
 {
     private void Unit_OnInteractionStarted(InteractableDynamic interactable)
     {
-        if (interactable is not InteractableFertileGround fertile_ground) return;
+        if (interactable is not InteractableFertileGround fertile_ground || !fertile_ground.GetPlantedSeed()) return;
         
-        // Assumes a seed is planted in that ground.
         fertile_ground.GetPlantedSeed().currentCycle++;
     }
     

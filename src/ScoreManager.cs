@@ -251,7 +251,7 @@ public class ScoreManager : Singleton<ScoreManager>
 
             if (!resourcePrefabToUse) return;
 
-            InteractableDynamic interactable = Instantiate(resourcePrefabToUse, tile.interactablePosition, Quaternion.identity);
+            InteractableDynamic interactable = Instantiate(resourcePrefabToUse, tile.interactablePosition, Quaternion.identity, tile.transform);
             interactable.InitializeFromTile(tile);
         }
 

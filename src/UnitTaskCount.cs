@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Task counter above a unit, visible only in the Evening phase and only for units that are not
+/// Task counter above a unit, visible only in the Morning phase and only for units that are not
 /// hungry.
 /// </summary>
 public class UnitTaskCount : MonoBehaviour
@@ -19,10 +19,10 @@ public class UnitTaskCount : MonoBehaviour
 
     private void GameManager_OnPhaseChanged(GamePhase phase)
     {
-        if (phase == GamePhase.Evening)
+        if (phase == GamePhase.Morning)
         {
             gameObject.SetActive(_linkedUnit.state != UnitState.Hungry);
-            // The count resets to zero at the start of each evening.
+            // The count resets to zero at the start of each morning.
             taskAmountText.text = "0";
         }
         else
@@ -41,7 +41,7 @@ public class UnitTaskCount : MonoBehaviour
         GameManager.Instance.PhaseChanged += GameManager_OnPhaseChanged;
         // Subscribing before hiding keeps phase changes reaching this counter while it is
         // inactive.
-        if (GameManager.Instance.currentPhase != GamePhase.Evening)
+        if (GameManager.Instance.currentPhase != GamePhase.Morning)
         {
             gameObject.SetActive(false);
         }
