@@ -41,12 +41,12 @@ public static class Host
         Frames(1);
     }
 
-    /// <summary>Runs every line; false if the run was ended by quit.</summary>
-    public static bool RunAll(TextReader reader)
+    /// <summary>Runs every line until the run is over; the end of input quits the application.</summary>
+    public static void RunAll(TextReader reader)
     {
         for (string line; (line = reader.ReadLine()) != null;)
-            if (!Run(line)) return false;
-        return true;
+            if (!Run(line)) return;
+        Application.Quit();
     }
 
     /// <summary>Runs one command line; false once the run is over (quit, or the game quit).</summary>
@@ -72,7 +72,7 @@ public static class Host
                 case "drag": Drag(new Vector2(Number(words[1]), Number(words[2]))); break;
                 case "scroll": Action("Scroll", InputActionPhase.Performed, Number(words[1])); Frames(1); break;
                 case "screen": HostScreen.Print(); break;
-                case "quit": return false;
+                case "quit": Application.Quit(); break;
                 default: Console.WriteLine($"unknown command '{words[0]}'"); break;
             }
         }
@@ -98,7 +98,6 @@ public static class Host
     {
         "ctrl" => UnityEngine.InputSystem.Key.LeftCtrl,
         "shift" => UnityEngine.InputSystem.Key.LeftShift,
-        "alt" => UnityEngine.InputSystem.Key.LeftAlt,
         _ => Enum.Parse<Key>(name, true)
     };
 
@@ -121,15 +120,24 @@ public static class Host
     private static void MoveCursor(Vector2 position)
     {
         _cursor = position;
-        Input.mousePosition = position;
         Action("CursorPosition", InputActionPhase.Performed, position);
     }
 
-    /// <summary>Cursor to the screen point of world (x, 0, z), press, release the next frame.</summary>
+    /// <summary>Cursor to the screen point of world (x, 0, z) once the view has stopped moving, press, release the next frame.</summary>
     private static void Click(float x, float z)
     {
         Camera camera = Singleton<CameraManager>.Instance ? Singleton<CameraManager>.Instance.mainCamera : Camera.main;
-        if (camera) MoveCursor(camera.WorldToScreenPoint(new Vector3(x, 0, z)));
+        if (camera)
+        {
+            // As a player would, aims only when the view is still (it eases to a selected piece and back).
+            Vector3 centre;
+            do
+            {
+                centre = camera.transform.position;
+                Frames(1);
+            } while ((camera.transform.position - centre).sqrMagnitude > 1e-6f);
+            MoveCursor(camera.WorldToScreenPoint(new Vector3(x, 0, z)));
+        }
         Action("Click", InputActionPhase.Performed, 1f);
         Frames(1);
         Action("Click", InputActionPhase.Canceled, 0f);

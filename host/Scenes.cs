@@ -185,18 +185,18 @@ public static class HostScenes
         var crew_buttons = new List<UnitButtonInterface>();
         Transform crew_list = Go("CrewList", hud_root).transform;
         for (int i = 0; i < crew.Count; i++) crew_buttons.Add(UnitButton("crewButton" + i, crew_list, UnitButtonLocation.CrewList, i));
-        Transform ship_panel = Go("Ship", hud_root).transform;
-        var ship_slots = new List<UnitButtonInterface> { UnitButton("shipSlot0", ship_panel, UnitButtonLocation.Ship, -1), UnitButton("shipSlot1", ship_panel, UnitButtonLocation.Ship, -1) };
+        var ship = Add<ShipInterface>("Ship", hud_root);
+        ship.shipSlots = new List<UnitButtonInterface> { UnitButton("shipSlot0", ship.transform, UnitButtonLocation.Ship, -1), UnitButton("shipSlot1", ship.transform, UnitButtonLocation.Ship, -1) };
         var swap = Add<Toggle>("swapModeToggle", hud_root);
         Label("label", swap.transform, "UI/SwapMode");
-        swap.onValueChanged.AddListener(on => crew_buttons.Concat(ship_slots).ToList().ForEach(button => button.SetSwapModeActive(on)));
+        swap.onValueChanged.AddListener(on => crew_buttons.Concat(ship.shipSlots).ToList().ForEach(button => button.SetSwapModeActive(on)));
 
         var food = Add<ResourceInterface>("FoodCounter", hud_root);
         food.countText = Text("countText", food.transform);
         food.animator = food.gameObject.AddComponent<Animator>();
         food.resourceSO = berry;
 
-        Button("startDayButton", hud_root, "UI/StartDay", game.StartDayPhase);
+        Button start_day = Button("startDayButton", hud_root, "UI/StartDay", game.StartDayPhase, false);
         Transform task_panel = Go("TaskPanel", hud_root).transform;
         Button("confirmButton", task_panel, "UI/Confirm", () => board.AddCurrentInteractableToUnit(0));
         Button("confirmSecondButton", task_panel, "UI/ConfirmSecond", () => board.AddCurrentInteractableToUnit(1));
@@ -229,14 +229,17 @@ public static class HostScenes
         entries.audioAssetPlayer = Player("audioAssetPlayer", entries.transform, "NewEntry");
         Fill(entries);
 
-        var log_book = Add<LogBookInterface>("LogBook", overlay);
-        logbook_button.onClick.AddListener(() => Singleton<InGameUIManager>.Instance.state = InGameUIState.LogBook);
+        // The ecological page comes before the log book, so its Start seeds the last day's score before the log book hides it.
+        GameObject log_book_object = Go("LogBook", overlay);
+        GameObject ecological_page = EcologicalImpact(log_book_object.transform, "ecologicalImpactInterface").gameObject;
+        var log_book = log_book_object.AddComponent<LogBookInterface>();
+        log_book.ecologicalImpactInterface = ecological_page;
+        logbook_button.onClick.AddListener(log_book.OpenInterface);
         log_book.backButton = Button("backButton", log_book.transform, "UI/Back", log_book.Button_OnGoBackClicked);
         Button("encyclopediaButton", log_book.transform, "UI/Encyclopedia", log_book.Button_OnEncyclopediaOpened);
         Button("ecologicalImpactButton", log_book.transform, "UI/EcologicalImpact", log_book.Button_OnEcologicalImpactClicked);
         Button("closeButton", log_book.transform, "UI/Close", log_book.CloseInterface);
         for (int i = 0; i < crew.Count; i++) UnitButton("crewButton" + i, log_book.transform, UnitButtonLocation.LogBook, i);
-        log_book.ecologicalImpactInterface = EcologicalImpact(log_book.transform, "ecologicalImpactInterface").gameObject;
         Fill(log_book);
         Label("title", log_book.encyclopediaInterface.transform, "UI/Encyclopedia");
 
@@ -271,16 +274,10 @@ public static class HostScenes
         var ui = Add<InGameUIManager>("InGameUIManager", managers);
         (ui.logBook, ui.allPanelsCanvasGroup, ui.pauseMenuInterface, ui.endingInterface, ui.confirmationPopUpInterface) = (log_book, all_panels, pause, ending, popup);
 
-        // The task buttons are shown while a task is chosen or waits for its follow-up.
+        // The task buttons are shown while a task is chosen or waits for its follow-up, the start-day button while the morning is planned.
         task_panel.gameObject.SetActive(false);
         ui.StateChanged += state => task_panel.gameObject.SetActive(state is InGameUIState.InteractableSelected or InGameUIState.WaitingForFollowUpTask);
-
-        // The ship slots show, in order, the units inside the ship.
-        crew_manager.UnitsInShipValueChanged += () =>
-        {
-            List<Unit> in_ship = crew_manager.unitsInShip;
-            for (int i = 0; i < ship_slots.Count; i++) ship_slots[i].SetUnitIndex(i < in_ship.Count ? in_ship[i].unitIndex : -1);
-        };
+        ui.StateChanged += state => start_day.gameObject.SetActive(state is InGameUIState.WaitingForCrewMemberSelection or InGameUIState.UnitSelected);
     }
 
     private static UnitButtonInterface UnitButton(string name, Transform parent, UnitButtonLocation location, int index)

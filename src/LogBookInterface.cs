@@ -59,6 +59,11 @@ public class LogBookInterface : MonoBehaviour
         backButton.gameObject.SetActive(false);
     }
 
+    public void OpenInterface()
+    {
+        Singleton<InGameUIManager>.Instance.state = InGameUIState.LogBook;
+    }
+
     public void CloseInterface()
     {
         ecologicalImpactInterface.gameObject.SetActive(false);

@@ -74,7 +74,6 @@ namespace UnityEngine
             SceneManager.Reset();
             PlayerPrefs.Reset();
             Random.InitState(0);
-            Input.mousePosition = Vector3.zero;
             Cursor.lockState = CursorLockMode.None;
             Cursor.visible = true;
             QualitySettings.Reset();

@@ -58,8 +58,12 @@ namespace UnityEngine
     {
         public static bool isPlaying => true;
         public static bool isMobilePlatform => false;
-        /// <summary>Ends the host's loop.</summary>
-        public static void Quit() => EngineLoop.quitRequested = true;
+        /// <summary>Writes PlayerPrefs, as Unity does on quitting, and ends the host's loop.</summary>
+        public static void Quit()
+        {
+            PlayerPrefs.Save();
+            EngineLoop.quitRequested = true;
+        }
     }
 
     public struct Resolution
@@ -82,12 +86,11 @@ namespace UnityEngine
         public Vector2 deltaPosition { get; set; }
     }
 
-    /// <summary>Legacy input: no touches; the host may set mousePosition.</summary>
+    /// <summary>Legacy input: no touches.</summary>
     public class Input
     {
         public static int touchCount => 0;
         public static Touch[] touches => new Touch[0];
-        public static Vector3 mousePosition { get; set; }
     }
 
     public enum CursorLockMode { None, Locked, Confined }
