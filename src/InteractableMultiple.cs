@@ -8,11 +8,6 @@ public class InteractableMultiple : InteractableDynamic
 {
     public List<InteractableDynamic> interactables = new();
 
-    public override IReadOnlyList<Interactable_ScriptableObject> interactablesSO =>
-        interactables.Select(interactable => interactable.interactableSO).ToList();
-
-    public override int interactionCount => interactables.Count;
-
     public override bool CanBeQueued()
     {
         return interactables.Any(interactable => interactable.CanBeQueued());

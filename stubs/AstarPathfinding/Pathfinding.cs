@@ -29,7 +29,6 @@ namespace Pathfinding
     {
         public float maxSpeed = 1;
         public float endReachedDistance = 0.2f;
-        public bool canMove = true;
 
         public Vector3 destination { get; set; } = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
         public bool hasPath => float.IsFinite(destination.x);
@@ -54,7 +53,7 @@ namespace Pathfinding
 
         private void Update()
         {
-            if (!canMove || !hasPath) return;
+            if (!hasPath) return;
             Vector3 offset = Flat(destination - transform.position);
             float step = maxSpeed * Time.deltaTime;
             transform.position += offset.magnitude <= step ? offset : offset * (step / offset.magnitude);
