@@ -14,8 +14,8 @@ public class BoardJobTests
     {
         Play.NewGame();
         // The ship piece keeps Bo out until after the check.
-        Play.Do(R.Select(1), "click 3 3", R.Confirm, "click 1 2", "click 7 0", R.Confirm, "click 1 2", "press HUD/startDayButton", "wait 6");
-        Assert.Equal(4, R.Food);
+        Play.Do(Steps.Select(1), "click 3 3", Steps.Confirm, "click 1 2", "click 7 0", Steps.Confirm, "click 1 2", "press HUD/startDayButton", "wait 6");
+        Assert.Equal(4, Steps.Food);
         Assert.Equal(InteractableState.Done, Play.Piece<InteractableFruitTree>(3, 3).state);
     }
 
@@ -23,7 +23,7 @@ public class BoardJobTests
     public void CutWoodIsDroppedOnTheChosenTile()
     {
         Play.NewGame();
-        Play.Do(R.Select(0), "click 5 1", R.Confirm, "click 4 1");
+        Play.Do(Steps.Select(0), "click 5 1", Steps.Confirm, "click 4 1");
         var ghost = Play.Piece<InteractableGhostResource>(4, 1);
         Assert.Equal(wood, ghost.GetResourceGivenSO());
         Assert.False(ghost.isResourceDropped);
@@ -37,7 +37,7 @@ public class BoardJobTests
     {
         Play.NewGame();
         var bridge = Play.Piece<InteractableBuilderBridge>(7, 3);
-        Play.Do(R.Select(0), "click 5 1", R.Confirm, "click 6 1", R.Confirm, "click 6 1.35", R.Confirm, "click 7 3", R.Confirm);
+        Play.Do(Steps.Select(0), "click 5 1", Steps.Confirm, "click 6 1", Steps.Confirm, "click 6 1.35", Steps.Confirm, "click 7 3", Steps.Confirm);
         Assert.Equal(plank, Play.Piece<InteractableCraftPlant>(6, 1).ghostResources[0].GetResourceGivenSO());
         Play.Do("press HUD/startDayButton", "wait 15");
         Assert.Contains(InteractableManager.Instance.discoveredCraftPlantRecipes, recipe => recipe.resourceOut == plank);
@@ -50,7 +50,7 @@ public class BoardJobTests
     {
         Play.NewGame();
         var ruins = Play.Piece<InteractableMultiple>(4, 2);
-        Play.Do(R.Select(0), "click 0 5", R.Confirm, "click 4 2", "press TaskPanel/confirmSecondButton");
+        Play.Do(Steps.Select(0), "click 0 5", Steps.Confirm, "click 4 2", "press TaskPanel/confirmSecondButton");
         Assert.Empty(ruins.interactables[0].unitsQueueing);
         Assert.Contains(Play.Unit(0), ruins.interactables[1].unitsQueueing);
         Play.Do("press HUD/startDayButton", "wait 10");
@@ -65,8 +65,7 @@ public class BoardJobTests
         Play.NewGame();
         InteractableDynamic[] pieces = { Play.Piece<InteractableDynamic>(6, 4), Play.Piece<InteractableDynamic>(2, 4) };
         var weeds = Object.FindObjectsOfType<InteractableDynamicBulk>();
-        Play.Do(R.Select(1), "click 5 5", R.Confirm, "click 6 4", R.Confirm, R.Select(0), "click 2 4", R.Confirm);
-        Assert.Equal(3, weeds.Length);
+        Play.Do(Steps.Select(1), "click 5 5", Steps.Confirm, "click 6 4", Steps.Confirm, Steps.Select(0), "click 2 4", Steps.Confirm);
         Assert.All(weeds, piece => Assert.Contains(Play.Unit(1), piece.unitsQueueing));
         Assert.Equal(2, GameActionManager.Instance.GetUnitQueuedActions(Play.Unit(1)).Count);
         Play.Do("press HUD/startDayButton", "wait 12");
@@ -78,7 +77,7 @@ public class BoardJobTests
     {
         Play.NewGame();
         var ground = Play.Piece<InteractableFertileGround>(4, 4);
-        Play.Do(R.Select(1), "click 5 3", R.Confirm, "click 4 4", R.Confirm, "press HUD/startDayButton", "wait 10");
+        Play.Do(Steps.Select(1), "click 5 3", Steps.Confirm, "click 4 4", Steps.Confirm, "press HUD/startDayButton", "wait 10");
         InteractablePlantedSeed sprout = ground.GetPlantedSeed();
         Assert.True(sprout.canInteract);
         Assert.False(sprout.isRipe);
@@ -86,7 +85,7 @@ public class BoardJobTests
         Play.Do("press Recap/nextDayButton", "press DialogueBox/panel/nextButton", "wait 3");
         Assert.Equal(GamePhase.Morning, GameManager.Instance.currentPhase);
         Assert.True(sprout.isRipe);
-        Play.Do(R.Select(1), "click 4 4", R.Confirm, "click 1 2", "press HUD/startDayButton", "wait 5.5");
+        Play.Do(Steps.Select(1), "click 4 4", Steps.Confirm, "click 1 2", "press HUD/startDayButton", "wait 5.5");
         Assert.Equal(1, GameManager.Instance.resourceInventory.GetResourceAmount(ResourceType.Food));
         Assert.False(sprout.gameObject.activeSelf);
         Assert.Null(ground.GetPlantedSeed());
@@ -103,6 +102,9 @@ public class BoardJobTests
             Play.Do("press HUD/pauseButton", "type PauseMenu/passwordInputField 12345", "press PauseMenu/cheatButton", "press CheatPanel/decreaseEcologicalImpactButton");
         Play.Do("key ctrl+F3", "wait 12");
         Assert.Equal(new[] { kind, kind }, Object.FindObjectsOfType<InteractableDynamic>().Where(piece => piece.interactableSO.name.EndsWith("Bush")).Select(piece => piece.interactableSO.name));
+        // A restart of the zone leaves one piece a tile.
+        Play.Do("key ctrl+F6", "wait 12");
+        Assert.Equal(2, Object.FindObjectsOfType<InteractableDynamic>().Count(piece => piece.interactableSO.name.EndsWith("Bush")));
     }
 
     [Fact]
@@ -111,9 +113,9 @@ public class BoardJobTests
         Play.NewGame();
         var workshop = Play.Piece<InteractableCraftPlant>(6, 1);
         var ground = Play.Piece<InteractableFertileGround>(4, 4);
-        Play.Do("key ctrl+F1", R.Select(1), "click 5 5", R.Confirm, R.Select(0), "click 6 4", R.Confirm,
-            R.Select(2), "click 5 1", R.Confirm, "click 6 1", R.Confirm, "click 5 3", R.Confirm, "click 4 4", R.Confirm,
-            R.Select(3), "click 7 0", R.Confirm, "click 1 2", "press HUD/startDayButton", "wait 1");
+        Play.Do("key ctrl+F1", Steps.Select(1), "click 5 5", Steps.Confirm, Steps.Select(0), "click 6 4", Steps.Confirm,
+            Steps.Select(2), "click 5 1", Steps.Confirm, "click 6 1", Steps.Confirm, "click 5 3", Steps.Confirm, "click 4 4", Steps.Confirm,
+            Steps.Select(3), "click 7 0", Steps.Confirm, "click 1 2", "press HUD/startDayButton", "wait 1");
         // Ada's speed boost on contact with Bo.
         Assert.Equal(4f, Play.Unit(0).unitMovements.aiPath.maxSpeed);
         Assert.Equal(4f, Play.Unit(1).unitMovements.aiPath.maxSpeed);

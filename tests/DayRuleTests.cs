@@ -28,16 +28,29 @@ public class DayRuleTests
     {
         Play.NewGame();
         GameManager.Instance.RemoveResource(ResourceType.Food, 2);
-        R.EndDay();
+        Steps.EndDay();
         Assert.Equal(new[] { UnitState.WaitingForDay, UnitState.Hungry, UnitState.Hungry }, States);
-        R.NextDay();
-        Play.Do(R.Select(1), "click 4 0");
+        Steps.NextDay();
+        Play.Do(Steps.Select(1), "click 4 0");
         Assert.Null(BoardControllerManager.Instance.currentSelectedUnit);
         // The day ends, before its time is up, once Ada is back: the hungry ones never start it.
-        Play.Do(R.Select(0), "click 2 4", R.Confirm, "press HUD/startDayButton");
-        R.Until(GamePhase.EndOfDay);
+        Play.Do(Steps.Select(0), "click 2 4", Steps.Confirm, "press HUD/startDayButton");
+        Steps.Until(GamePhase.EndOfDay);
         Assert.Equal(new[] { UnitState.DoneForTheDay, UnitState.Hungry, UnitState.Hungry }, States);
         Assert.True(GameManager.Instance.timer.currentTime > 0);
+    }
+
+    [Fact]
+    public void PauseMenuRestartDropsTheDaysTasksAndTimer()
+    {
+        Play.NewGame();
+        Play.Do(Steps.Select(0), "click 2 4", Steps.Confirm, "press HUD/startDayButton", "wait 2", "press HUD/pauseButton", "press PauseMenu/restartButton",
+            "wait 3", "press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8");
+        Assert.Equal(GamePhase.Morning, GameManager.Instance.currentPhase);
+        Assert.Empty(Steps.Queue(0));
+        // The old day's timer would have run out by now.
+        Play.Do("wait 20");
+        Assert.Equal(GamePhase.Morning, GameManager.Instance.currentPhase);
     }
 
     [Fact]
@@ -51,7 +64,7 @@ public class DayRuleTests
         for (int day = 0; day < 3; day++)
         {
             if (day > 0) GameManager.Instance.CHEAT_AddFood(1);
-            R.EndDay();
+            Steps.EndDay();
             Play.Do("press Recap/nextDayButton");
             keys[day] = DialogueManager.Instance.currentDialogueData.key;
             Play.Do("press DialogueBox/panel/nextButton", "wait 3");
@@ -67,11 +80,11 @@ public class DayRuleTests
         InteractableDynamic[] tasks = { Play.Piece<InteractableDynamic>(6, 4), Play.Piece<InteractableDynamic>(5, 1),
             Play.Piece<InteractableMultiple>(4, 2).interactables[1], Play.Piece<InteractableDynamic>(0, 4) };
         // Bo (may work overtime) the rock; Cy the tree; Ada the ruins' clearing; Dan walks to the bush.
-        Play.Do("key ctrl+F1", R.Select(1), "click 6 4", R.Confirm, R.Select(2), "click 5 1", R.Confirm, "click 4 1",
-            R.Select(0), "click 4 2", "press TaskPanel/confirmSecondButton", R.Select(3), "click 0 4", R.Confirm, "click 1 2",
+        Play.Do("key ctrl+F1", Steps.Select(1), "click 6 4", Steps.Confirm, Steps.Select(2), "click 5 1", Steps.Confirm, "click 4 1",
+            Steps.Select(0), "click 4 2", "press TaskPanel/confirmSecondButton", Steps.Select(3), "click 0 4", Steps.Confirm, "click 1 2",
             "press HUD/startDayButton");
         Assert.Equal(new[] { UnitState.Interacting, UnitState.Interacting, UnitState.Interacting, UnitState.Moving }, LastStatesOfTheDay());
-        R.Until(GamePhase.Evening);
+        Steps.Until(GamePhase.Evening);
         Assert.Equal(new[] { InteractableState.Done, InteractableState.Done, InteractableState.Waiting, InteractableState.Waiting },
             tasks.Select(task => task.state));
     }
@@ -87,12 +100,34 @@ public class DayRuleTests
     {
         Play.NewGame();
         GameManager.Instance.CHEAT_AddDayDuration(day - 30);
-        Play.Do(R.Select(0), "click 7 0", R.Confirm, "click 1 2", "press HUD/startDayButton");
+        Play.Do(Steps.Select(0), "click 7 0", Steps.Confirm, "click 1 2", "press HUD/startDayButton");
         Assert.Equal(UnitState.Moving, LastStatesOfTheDay()[0]);
         Assert.Equal(shipPiece, Play.Unit(0).carriedResource);
-        R.Until(GamePhase.EndOfDay);
+        Steps.Until(GamePhase.EndOfDay);
         Assert.Equal(delivered, GameManager.Instance.shipPiecesObtainedInThisArea.Count == 1);
         Assert.Equal(!delivered, Object.FindObjectsOfType<InteractableDroppedResource>().Any());
+    }
+
+    /// <summary>The workshop holds Processing through the craft, which counts as one task.</summary>
+    [Fact]
+    public void CraftIsProcessedAndCountedOnce()
+    {
+        Play.NewGame();
+        var workshop = Play.Piece<InteractableCraftPlant>(6, 1);
+        Play.Do(Steps.Select(0), "click 5 1", Steps.Confirm, "click 6 1", Steps.Confirm, "press HUD/startDayButton");
+        for (int i = 0; i < 600 && workshop.state is InteractableState.Waiting or InteractableState.UnitInteracting; i++) Play.Do("wait 0.034");
+        Assert.Equal(InteractableState.Processing, workshop.state);
+        Steps.Until(GamePhase.Evening);
+        // The tree and the workshop.
+        Assert.Equal("2", Object.FindObjectOfType<RecapEfficiencyInterface>().tasksCompletedCountText.text);
+    }
+
+    [Fact]
+    public void GrowthAbilityOnAGroundWithoutASeedLetsTheDayEnd()
+    {
+        Play.NewGame();
+        Play.Do(Steps.Select(2), "click 5 1", Steps.Confirm, "click 4 4", Steps.Confirm);
+        Steps.EndDay();
     }
 
     [Fact]
@@ -102,21 +137,21 @@ public class DayRuleTests
         var workshop = Play.Piece<InteractableCraftPlant>(6, 1);
         Unit bo = Play.Unit(1);
         // Ada cuts the wood that Cy takes to the workshop; Bo weeds then breaks the rock. Ada and Bo touch on their way.
-        Play.Do(R.Select(0), "click 5 1", R.Confirm, "click 3 2", R.Select(2), "click 3 2", R.Confirm, "click 6 1", R.Confirm,
-            R.Select(1), "click 5 5", R.Confirm, "click 6 4", R.Confirm, "press HUD/startDayButton", "wait 0.5");
+        Play.Do(Steps.Select(0), "click 5 1", Steps.Confirm, "click 3 2", Steps.Select(2), "click 3 2", Steps.Confirm, "click 6 1", Steps.Confirm,
+            Steps.Select(1), "click 5 5", Steps.Confirm, "click 6 4", Steps.Confirm, "press HUD/startDayButton", "wait 0.5");
         Assert.Equal(4f, bo.unitMovements.aiPath.maxSpeed);
         // Bo's weeds combo is undone when he turns to the rock; his own rock modifier stays.
         for (int i = 0; i < 300 && !(bo.state == UnitState.Interacting && bo.currentGameAction.interactable.name == "Rock"); i++) Play.Do("wait 0.034");
         Assert.Equal(1f, bo.currentInteractableSpeedModifiers[kinds["Weeds"]]);
         Assert.Equal(0.7f, bo.currentInteractableSpeedModifiers[kinds["Rock"]]);
         // Cy's faster craft lasts one craft; the boost of the contact has run out.
-        R.Until(GamePhase.EndOfDay);
+        Steps.Until(GamePhase.EndOfDay);
         Assert.True(workshop.ghostResources[0].isResourceDropped);
         Assert.Equal(1f, workshop.nextCraftingSpeedMultiplier);
         Assert.All(CrewManager.Instance.units.Take(3), unit => Assert.Equal(2f, unit.unitMovements.aiPath.maxSpeed));
         // A new day without a combo leaves Bo's own rock modifier as it is.
-        R.EndDay();
-        R.NextDay();
+        Steps.EndDay();
+        Steps.NextDay();
         Play.Do("press HUD/startDayButton");
         Assert.Equal(0.7f, bo.currentInteractableSpeedModifiers[kinds["Rock"]]);
     }

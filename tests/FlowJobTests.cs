@@ -31,7 +31,7 @@ public class FlowJobTests
             Assert.Equal(new Vector3(2 + i, 0, 0), Play.Unit(i).transform.position);
         }
         Assert.False(Play.Unit(3).gameObject.activeSelf);
-        Assert.Equal(3, R.Food);
+        Assert.Equal(3, Steps.Food);
     }
 
     [Fact]
@@ -42,7 +42,7 @@ public class FlowJobTests
         var onboarding = Find<OnBoardingInterface>();
         Assert.True(onboarding.speakerText.gameObject.activeInHierarchy);
         Assert.Equal(LocalizationManager.GetTranslation("OnBoarding/Welcome"), onboarding.speakerText.text);
-        Assert.Equal(0, R.Food);
+        Assert.Equal(0, Steps.Food);
     }
 
     [Fact]
@@ -63,17 +63,19 @@ public class FlowJobTests
         {
             Play.NewGame(new HostOptions { prefs = prefs });
             Play.Do("press CrewList/crewButton0/mainButton", "click 2 4", "press TaskPanel/confirmButton");
-            R.EndDay();
-            R.NextDay();
+            Steps.EndDay();
+            Steps.NextDay();
+            InteractableManager.Instance.discoveredCraftPlantRecipes.Add(HostAssets.gameSettings.recipes[0]);
             Play.Do("key ctrl+F3", "wait 3");
-            int food = R.Food, score = ScoreManager.Instance.currentEcologicalScore;
+            int food = Steps.Food, score = ScoreManager.Instance.currentEcologicalScore;
 
             Play.Start(new HostOptions { prefs = prefs });
             Play.Do("press Menu/continueButton", "wait 3");
             Assert.Equal(2, Game.currentZoneIndex);
-            Assert.Equal(food, R.Food);
+            Assert.Equal(food, Steps.Food);
             Assert.Equal(score, ScoreManager.Instance.currentEcologicalScore);
             Assert.Contains("Pollution", InteractableManager.Instance.discoveredInteractables.Select(i => i.name));
+            Assert.Equal(new[] { HostAssets.gameSettings.recipes[0] }, InteractableManager.Instance.discoveredCraftPlantRecipes);
         }
         finally { File.Delete(prefs); }
     }
@@ -99,6 +101,9 @@ public class FlowJobTests
         Assert.Equal(GamePhase.MorningCinematic, Game.currentPhase);
         Play.Do("press Overlay/skipButton", "wait 1");
         Assert.Equal(GamePhase.Morning, Game.currentPhase);
+        // Outside the cinematic it changes nothing.
+        Play.Do("press Overlay/skipButton");
+        Assert.Equal(GamePhase.Morning, Game.currentPhase);
     }
 
     [Fact]
@@ -119,6 +124,7 @@ public class FlowJobTests
     {
         Play.NewGame();
         var count = Play.Unit(0).GetComponentInChildren<UnitTaskCount>(true).taskAmountText;
+        Assert.True(count.gameObject.activeInHierarchy);
         Play.Do("press CrewList/crewButton0/mainButton", "click 2 4", "press TaskPanel/cancelButton");
         Assert.Equal(0, Tasks(0));
         Play.Do("click 2 4", "press TaskPanel/confirmButton", "click 6 4", "press TaskPanel/confirmButton");
@@ -148,18 +154,38 @@ public class FlowJobTests
     {
         Play.NewGame();
         Play.Do("press CrewList/crewButton2/mainButton", "click 0 4", "press TaskPanel/confirmButton", "click 1 2");
-        R.EndDay();
+        Steps.EndDay();
         // 3 food + the berry, 3 eaten.
-        Assert.Equal((3, 1), (CrewManager.Instance.foodConsumedToday, R.Food));
-        R.NextDay();
+        Assert.Equal((3, 1), (CrewManager.Instance.foodConsumedToday, Steps.Food));
+        Steps.NextDay();
         Play.Do("toggle HUD/swapModeToggle on", "press CrewList/crewButton0/mainButton", "toggle HUD/swapModeToggle off");
         Assert.True(Play.Unit(0).isInsideShip);
-        R.EndDay();
+        Steps.EndDay();
         // One food left: Bo outside eats before Ada in the ship (index order would feed Ada).
-        Assert.Equal((1, 0), (CrewManager.Instance.foodConsumedToday, R.Food));
+        Assert.Equal((1, 0), (CrewManager.Instance.foodConsumedToday, Steps.Food));
         Assert.Equal(new[] { UnitState.Hungry, UnitState.WaitingForDay, UnitState.Hungry }, Enumerable.Range(0, 3).Select(i => Play.Unit(i).state));
         // The recap counts from this morning's food.
         Assert.Equal("1", Find<RecapFoodInterface>().previousDayFoodAmountText.text);
+    }
+
+    [Fact]
+    public void DaylightMovesInTheDayHoldsAfterItAndRunsToDuskInTheEvening()
+    {
+        Play.NewGame();
+        DayNightCycleManager cycle = DayNightCycleManager.Instance;
+        Color dawn = cycle.sunDirectionalLight.color;
+        Play.Do("press CrewList/crewButton0/mainButton", "click 2 4", "press TaskPanel/confirmButton", "press HUD/startDayButton", "wait 3");
+        // 14 hours from dawn to dusk over a 30 s day: 1.4 hours in 3 s.
+        Assert.Equal(7.4f, cycle.totalTime, 0.05f);
+        Assert.NotEqual(dawn, cycle.sunDirectionalLight.color);
+        Steps.Until(GamePhase.EndOfDay);
+        float end = cycle.totalTime;
+        Play.Do("wait 1");
+        Assert.Equal(end, cycle.totalTime);
+        Steps.Until(GamePhase.Evening);
+        Play.Do("wait 1");
+        Assert.Equal(20f, cycle.totalTime);
+        Assert.Equal(HostAssets.lighting.sunDirectionalLightColor.Evaluate(20f / 24), cycle.sunDirectionalLight.color);
     }
 
     [Fact]
@@ -180,8 +206,11 @@ public class FlowJobTests
     public void RecapNextDayStartsTheSecondMorning()
     {
         Play.NewGame();
-        R.EndDay();
-        R.NextDay();
+        Steps.EndDay();
+        // The start-day button is a morning control.
+        Play.Do("press HUD/startDayButton");
+        Assert.Contains("cannot: HUD/startDayButton is not shown", Play.output);
+        Steps.NextDay();
         Assert.Equal((GamePhase.Morning, 2, 1), (Game.currentPhase, Game.currentDay, Game.currentDayInZone));
     }
 
@@ -190,7 +219,7 @@ public class FlowJobTests
     {
         Play.NewGame();
         Play.Do("press CrewList/crewButton1/mainButton", "click 7 0", "press TaskPanel/confirmButton", "click 1 2");
-        R.EndDay();
+        Steps.EndDay();
         Assert.True(Game.AreAllObjectivesCompleted());
         Assert.Equal("Next area", Find<RecapInterface>().nextLevelText.text);
         Play.Do("press Recap/nextLevelButton", "wait 2", "press DialogueBox/panel/nextButton", "wait 3");
@@ -202,16 +231,16 @@ public class FlowJobTests
     public void RecapRestartsTheZoneWhenEveryoneIsHungry()
     {
         Play.NewGame();
-        R.EndDay();
-        R.NextDay();
-        R.EndDay();
+        Steps.EndDay();
+        Steps.NextDay();
+        Steps.EndDay();
         var recap = Find<RecapInterface>();
         Assert.False(recap.nextDayButton.interactable);
         Assert.Equal("Restart the area", recap.nextLevelText.text);
         var ship = Find<InteractableShip>();
         Play.Do("press Recap/nextLevelButton", "wait 3");
         Assert.True(ship == null && Find<InteractableShip>() != null);
-        Assert.Equal((1, 6), (Game.currentZoneIndex, R.Food));
+        Assert.Equal((1, 6), (Game.currentZoneIndex, Steps.Food));
         Assert.All(Enumerable.Range(0, 3), i => Assert.Equal(UnitState.WaitingForDay, Play.Unit(i).state));
         Play.Do("press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8");
         Assert.Equal(GamePhase.Morning, Game.currentPhase);
@@ -223,7 +252,7 @@ public class FlowJobTests
         Play.Start(new HostOptions { dropdown = true });
         Play.Do("choose Menu/sceneSelectionDropdown 2", "press Menu/startButton", "wait 3", "press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8",
             "press CrewList/crewButton0/mainButton", "click 5 4", "press TaskPanel/confirmButton", "click 1 2");
-        R.EndDay();
+        Steps.EndDay();
         Assert.Equal(new[] { HostAssets.survivor }, Game.missingCrewMembersFoundInThisArea);
         Assert.Equal(4, CrewManager.Instance.availableUnitCount);
         Assert.Equal("Leave the planet", Find<RecapInterface>().nextLevelText.text);

@@ -82,6 +82,13 @@ public class InterfaceJobTests
         Assert.Equal(0f, camera.GetZoomPercentage(), 0.01f);
         Play.Do("press ZoomToggle/zoomButton", "wait 2");
         Assert.Equal(1f, camera.GetZoomPercentage(), 0.01f);
+        // A selected piece is centred and zoomed on, dragging is ignored until the selection ends, then the view comes back.
+        Play.Do("press ZoomToggle/zoomButton", "wait 2");
+        x = camera.cameraTargetPointParent.position.x;
+        Play.Do("press CrewList/crewButton0/mainButton", "click 6 4", "wait 1", "drag 400 0");
+        Assert.Equal((6f, 4f, 1f), (camera.cameraTargetPointParent.position.x, camera.cameraTargetPointParent.position.z, camera.GetZoomPercentage()));
+        Play.Do("press TaskPanel/cancelButton", "wait 2");
+        Assert.Equal(x, camera.cameraTargetPointParent.position.x, 0.01f);
     }
 
     [Fact]
@@ -92,6 +99,9 @@ public class InterfaceJobTests
         Play.Do("press CrewList/crewButton0/mainButton", "click 0 5", "press TaskPanel/confirmButton", "press HUD/startDayButton", "wait 5",
             "press HUD/logBookButton", "press LogBook/encyclopediaButton");
         Assert.Equal("Spring: Fills a crew member's flask with water.", book.encyclopediaInterface.entriesText.text);
+        Play.Do("press LogBook/backButton", "press LogBook/ecologicalImpactButton");
+        // Yesterday's score on day 1 is the score the game started with, as the recap shows it.
+        Assert.Equal($"{HostAssets.gameSettings.ecologicalScoreAtStart}", book.ecologicalImpactInterface.GetComponent<RecapEcologicalImpactInterface>().previousDayScoreAmountText.text);
         Play.Do("press LogBook/backButton", "press LogBook/crewButton1/mainButton");
         Assert.Equal("Bo", book.crewInterface.unitInfoInterface.unitName.text);
         Play.Do("press LogBook/closeButton");
@@ -99,9 +109,10 @@ public class InterfaceJobTests
     }
 
     [Fact]
-    public void SettingsSwitchQualitySetVolumeAndLanguage()
+    public void SettingsSwitchQualitySetVolumeAndLanguageAndMusicFollowsThePhase()
     {
         Play.NewGame();
+        Assert.Contains("Audio: ValleyMusic", Play.output);
         Play.Do("press HUD/pauseButton", "press PauseMenu/settingsButton", "press PauseMenu/settingsPanel/qualityButton");
         Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.Equal(0, PlayerPrefs.GetInt("QualityLevel", 1));
@@ -112,5 +123,8 @@ public class InterfaceJobTests
         Assert.Equal("Speed boost on contact", Shown("CrewList/crewButton0/abilityText"));
         Play.Do("choose PauseMenu/settingsPanel/languageDropdown 1");
         Assert.Equal("Accélère au contact", Shown("CrewList/crewButton0/abilityText"));
+        int start = Play.output.Length;
+        Play.Do("press PauseMenu/resumeButton", "press HUD/startDayButton");
+        Assert.Contains("Audio: ResolutionTheme", Play.output.Substring(start));
     }
 }

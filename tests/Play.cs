@@ -44,7 +44,7 @@ public static class Play
 }
 
 /// <summary>Input lines and phase waits shared by the tests.</summary>
-internal static class R
+internal static class Steps
 {
     public const string Confirm = "press TaskPanel/confirmButton";
 

@@ -35,8 +35,8 @@ public class ScoreRuleTests
         ScoreManager score = ScoreManager.Instance;
         Assert.Equal(gameSettings.ecologicalScoreAtStart + zones[1].landingScore, score.currentEcologicalScore);
         // A rock destroyed (-2) and a pollution cleaned (+1).
-        Play.Do(R.Select(1), "click 6 4", R.Confirm, R.Select(0), "click 2 4", R.Confirm);
-        R.EndDay();
+        Play.Do(Steps.Select(1), "click 6 4", Steps.Confirm, Steps.Select(0), "click 2 4", Steps.Confirm);
+        Steps.EndDay();
         Assert.Equal((0, 1, 1), (score.currentEcologicalScore, score.rockDestroyedTodayAmount, score.pollutionCleanedTodayAmount));
         var recap = UnityEngine.Object.FindObjectOfType<RecapInterface>();
         RatingPanelInterface ecology = recap.GetComponentInChildren<RecapEcologicalImpactInterface>().ratingPanel;
@@ -74,18 +74,26 @@ public class ScoreRuleTests
             Assert.Equal((7, 2, -5 - zones[2].landingScore, 1, 1, false), (PlayerPrefs.GetInt("Food"), PlayerPrefs.GetInt("CurrentZone"), PlayerPrefs.GetInt("EcologicalScore"),
                 PlayerPrefs.GetInt("Interactable_Rock"), PlayerPrefs.GetInt("Recipe_WoodToPlank"), PlayerPrefs.HasKey("Interactable_Bush")));
 
-            // Continuing restores the discovered recipe.
+            // A continued zone that fails restarts with the saved food plus the bonus.
             Play.Start(options);
-            Assert.True(HostUI.Find("Menu/continueButton").Single().activeSelf);
-            Play.Do("press Menu/continueButton", "wait 3");
-            Assert.Equal(new[] { gameSettings.recipes[0] }, InteractableManager.Instance.discoveredCraftPlantRecipes);
+            Play.Do("press Menu/continueButton", "wait 3", "press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 8");
+            GameManager.Instance.RemoveResource(ResourceType.Food, 7);
+            Steps.EndDay();
+            Play.Do("press Recap/nextLevelButton", "wait 3");
+            Assert.Equal(7 + GameManager.Instance.bonusFoodAmountWhenRestartingLevel, Steps.Food);
 
             // A new game deletes only the zone key, before its own load saves again, and keeps nothing of the old save.
             Play.Start(options);
             Play.Do("press Menu/startButton");
             Assert.Equal((false, true), (PlayerPrefs.HasKey("CurrentZone"), PlayerPrefs.HasKey("Food")));
             Play.Do("wait 3");
-            Assert.Equal((1, 3, 1), (PlayerPrefs.GetInt("CurrentZone"), R.Food, ScoreManager.Instance.currentEcologicalScore));
+            Assert.Equal((1, 3, 1), (PlayerPrefs.GetInt("CurrentZone"), Steps.Food, ScoreManager.Instance.currentEcologicalScore));
+
+            // A new game in the tutorial saves nothing, but quitting writes the dropped zone key.
+            Play.Start(new HostOptions { prefs = path, onboarding = true });
+            Play.Do("press Menu/startButton", "quit");
+            Play.Start(options);
+            Assert.False(HostUI.Find("Menu/continueButton").Single().activeSelf);
         }
         finally
         {
