@@ -116,6 +116,7 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         {
             if (!currentSelectedUnit || legalSelections.Count != 0) return;
             currentSelectedUnit.ToggleSelected();
+            UnitUnselected?.Invoke(currentSelectedUnit);
             currentSelectedUnit = null;
             controllerState = ControllerPhaseState.None;
         }
@@ -438,5 +439,6 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         Singleton<InputManager>.Instance.ClickCanceled -= InputManager_OnClickCanceled;
         Singleton<InputManager>.Instance.CursorMoved -= InputManager_OnCursorMoved;
         Singleton<GameManager>.Instance.PhaseChanged -= GameManager_OnPhaseChanged;
+        Singleton<LevelManager>.Instance.LevelStartedLoading -= LevelManager_OnLevelStartLoading;
     }
 }

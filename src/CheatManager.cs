@@ -337,13 +337,13 @@ public class CheatManager : Singleton<CheatManager>
     {
         if (_isPanelOpened) return;
 
-        // Holding F1 fades the panel in at 8 alpha per second, about 0.125 s fully; release fades
-        // it out. Skipped while opened by button.
+        // Holding F1 fades the panel in at 8 alpha per real second, about 0.125 s fully, whatever
+        // the time scale; release fades it out. Skipped while opened by button.
         if (Keyboard.current.f1Key.isPressed)
         {
             if (canvasGroup.alpha < 1)
             {
-                canvasGroup.alpha += Time.deltaTime * 8;
+                canvasGroup.alpha += Time.unscaledDeltaTime * 8;
             }
             canvasGroup.blocksRaycasts = true;
         }
@@ -351,7 +351,7 @@ public class CheatManager : Singleton<CheatManager>
         {
             if (canvasGroup.alpha > 0)
             {
-                canvasGroup.alpha -= Time.deltaTime * 8;
+                canvasGroup.alpha -= Time.unscaledDeltaTime * 8;
                 canvasGroup.blocksRaycasts = false;
             }
         }

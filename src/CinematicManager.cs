@@ -31,8 +31,14 @@ public class CinematicManager : Singleton<CinematicManager>
     
     private IEnumerator PlaySequence()
     {
-        // With no shots registered, the routine stops at once.
-        if (_cinematicShots.Count == 0) yield break;
+        // With no shots registered, the phase ends on the next frame.
+        if (_cinematicShots.Count == 0)
+        {
+            yield return null;
+            _playSequenceCoroutine = null;
+            Singleton<GameManager>.Instance.EndMorningCinematic();
+            yield break;
+        }
         
         // Highest priority plays first. OrderByDescending is stable, so equal priorities keep
         // their registration order.
@@ -83,11 +89,12 @@ public class CinematicManager : Singleton<CinematicManager>
     }
 
     /// <summary>
-    /// Only acts while the sequence runs. The actual stop happens after the skip transition's wait.
+    /// Only acts while the sequence runs and is not already being skipped. The actual stop happens
+    /// after the skip transition's wait.
     /// </summary>
     public void SkipSequence()
     {
-        if (_playSequenceCoroutine != null)
+        if (_playSequenceCoroutine != null && !_isInterrupted)
         {
             _isInterrupted = true;
             Singleton<GameManager>.Instance.StartWaiting(

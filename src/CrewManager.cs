@@ -398,8 +398,10 @@ public class CrewManager : Singleton<CrewManager>
             // the Morning. First throws if every unit is in the ship.
             case GamePhase.Morning: HaveAtLeastOneUnitReady(); break;
             case GamePhase.Day:
-                // Daily tallies are reset at the start of each Day.
+                // Daily tallies are reset at the start of each Day; a unit that does not report
+                // today counts as 0.
                 _unitsDone.Clear();
+                foreach (Unit unit in units) { _activityRatePerUnit[unit] = 0f; }
                 savedUnitsToday.Clear();
                 haveUnitsEaten = false;
                 break;

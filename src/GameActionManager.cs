@@ -238,12 +238,14 @@ public class GameActionManager : Singleton<GameActionManager>
       }
 
       // The per-unit removal and the global removal are separate, so an action may be in only one
-      // list.
-      if (!_orderedGameActions.Contains(game_action_to_remove))
+      // list. The global list is searched for this very action, since actions on the same
+      // interactable compare equal.
+      int ordered_index = _orderedGameActions.FindIndex(game_action => ReferenceEquals(game_action, game_action_to_remove));
+      if (ordered_index == -1)
       {
          return;
       }
-      _orderedGameActions.Remove(game_action_to_remove);
+      _orderedGameActions.RemoveAt(ordered_index);
 
       CallQueuedActionsUpdated(game_action_to_remove.performingUnit, game_action_to_remove, false);
       

@@ -254,9 +254,10 @@ public class GameManager : Singleton<GameManager>
 
 	public event CustomDelegates.VoidHandler NextDayOnSameZoneCalled;
 
-	public void StartNextLevel()
+	public void StartNextLevel(bool restart = false)
 	{
-		bool allObjectivesCompleted = AreAllObjectivesCompleted();
+		// A restart reloads the zone as a failed one, whatever its objectives.
+		bool allObjectivesCompleted = !restart && AreAllObjectivesCompleted();
 
 		// On the last zone, completing every objective shows the ending and returns before the day
 		// or zone counters change.

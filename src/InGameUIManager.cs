@@ -53,9 +53,9 @@ public class InGameUIManager : Singleton<InGameUIManager>
     /// </summary>
     private void HideUI()
     {
-	    // Raycasts stay on, so hidden panels can still catch clicks until Start or DisplayUI sets
-	    // them again.
+	    // Raycasts go off too, so hidden panels do not catch clicks until DisplayUI.
 	    allPanelsCanvasGroup.alpha = 0.0f;
+	    allPanelsCanvasGroup.blocksRaycasts = false;
     }
 
     public void LeaveWindow()

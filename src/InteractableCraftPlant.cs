@@ -153,8 +153,9 @@ public class InteractableCraftPlant : InteractableRequiringResource
 
         CraftPlantRecipe_ScriptableObject associatedRecipe = GetRecipe(_incomingResourcePerUnit[ghostResourceToDropKvp.Value]);
         
-        // May add null when no recipe matched the input.
-        Singleton<InteractableManager>.Instance.discoveredCraftPlantRecipes.Add(associatedRecipe);
+        // Nothing is added when no recipe matched the input.
+        if (associatedRecipe)
+            Singleton<InteractableManager>.Instance.discoveredCraftPlantRecipes.Add(associatedRecipe);
         
         Singleton<InteractableManager>.Instance.DiscoverInteractable(ghostResourceToDropKvp.Key.GetResourceGivenSO()
             .interactableSO);

@@ -58,7 +58,7 @@ public class InteractableFertileGround : InteractableRequiringResource
         _instantiatedInteractable.canInteract = false;
         Singleton<GameActionManager>.Instance.MakeInteractableDependOnLastAction(_instantiatedInteractable, false);
 
-        _currentSeed = null;
+        _currentSeed = seedResource;
 
         interactableParent.gameObject.SetActive(true);
         collidersGo.SetActive(false);
@@ -119,6 +119,7 @@ public class InteractableFertileGround : InteractableRequiringResource
     {
         _reactivateOnInstantiatedInteractableDisabled = false;
         _instantiatedInteractable = null;
+        _currentSeed = null;
         interactableParent.gameObject.SetActive(false);
         collidersGo.SetActive(true);
         InitializeFromTile(tile);

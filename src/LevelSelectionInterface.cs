@@ -70,11 +70,15 @@ public class LevelSelectionInterface : MonoBehaviour
         List<AsyncOperationHandle<Zone_ScriptableObject>> zone_handles = new List<AsyncOperationHandle<Zone_ScriptableObject>>();
 
         // Each location tagged "Zone" gets its own load handle, and each loaded zone is appended
-        // to _zones as it completes.
-        Addressables.LoadResourceLocationsAsync("Zone").Completed +=
+        // to _zones as it completes. The lookup itself is waited for first, so the zone handles
+        // are all listed before their wait begins.
+        AsyncOperationHandle<IList<UnityEngine.ResourceManagement.ResourceLocations.IResourceLocation>> locations_handle =
+            Addressables.LoadResourceLocationsAsync("Zone");
+        locations_handle.Completed +=
              delegate (AsyncOperationHandle<IList<UnityEngine.ResourceManagement.ResourceLocations.IResourceLocation>> handle)
                  { LevelOperationHandle_OnCompleted(handle, ref zone_handles); };
 
+        yield return new WaitUntil(() => locations_handle.IsDone);
         yield return AddressablesHelper.WaitForHandles(zone_handles);
 
         // Zones are listed in zoneIndex order so the dropdown reads in play order, whatever order

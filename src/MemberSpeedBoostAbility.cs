@@ -58,14 +58,11 @@ public class MemberSpeedBoostAbility : UnitAbility
         foreach (UnitMovements other_unit_movement in _otherAffectMovements.Keys)
         {
             float wanted_end_time = _otherAffectMovements[other_unit_movement];
-            // The tolerance scales with the end time: 100 s with timeMargin 0.001 allows 0.1 s.
-            // Only boosts ending about now are removed, so a boost renewed later outlives the
-            // earlier routine.
-            float margin = Mathf.Abs(wanted_end_time * timeMargin);
+            // Boosts whose end time has come (within timeMargin seconds) are removed, so a boost
+            // renewed later outlives the earlier routine.
+            float current_delta = wanted_end_time - current_time_seconds;
 
-            float current_delta = Mathf.Abs(wanted_end_time - current_time_seconds);
-
-            if (current_delta <= margin)
+            if (current_delta <= timeMargin)
             {
                 to_remove.Add(other_unit_movement);
             }

@@ -182,6 +182,7 @@ public class OnBoardingInterface : MonoBehaviour
     {
         Singleton<OnBoardingManager>.Instance.StartInstruction -= OnBoardingManager_OnStartInstruction;
         Singleton<OnBoardingManager>.Instance.CompleteInstruction -= OnBoardingManager_OnCompleteInstruction;
+        Singleton<OnBoardingManager>.Instance.EndInstruction -= HideInstructions;
         Singleton<GameManager>.Instance.PhaseChanged -= GameManager_OnPhaseChanged;
         nextInstructionButton.onClick.RemoveListener(NextInstruction);
     }

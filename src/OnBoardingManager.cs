@@ -189,12 +189,13 @@ public class OnBoardingManager : Singleton<OnBoardingManager>
     private void LevelManager_OnLateLevelLoaded(Level_ScriptableObject level_scriptable)
     {
         // Outside an onboarding zone the whole manager is disabled, so none of its handlers act on
-        // normal levels.
+        // normal levels; an onboarding zone enables it again.
         if (!level_scriptable.linkedZone.IsOnBoarding())
         {
             gameObject.SetActive(false);
             return;
         }
+        gameObject.SetActive(true);
         
         // Clears leftover waits and pointers from a previous level before restarting at index -1,
         // so the next call lands on instruction 0.

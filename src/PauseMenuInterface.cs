@@ -24,7 +24,7 @@ public class PauseMenuInterface : MonoBehaviour
         gameObject.SetActive(false);
         Singleton<GameManager>.Instance.StopTimer();
         Singleton<GameActionManager>.Instance.DequeueAllGameActions();
-        Singleton<GameManager>.Instance.StartNextLevel();
+        Singleton<GameManager>.Instance.StartNextLevel(restart: true);
     }
     
     public void OnCheatButtonClicked()

@@ -66,7 +66,8 @@ public class PoolableAudioSource : PoolableObject
             return;
         }
 
-        // Setting the volume directly also undoes any earlier fade from DuckVolume.
+        // A fade still running from DuckVolume is killed, so setting the volume directly undoes it.
+        _audioSource.DOKill();
         _audioSource.volume = Random.Range(_audioAsset.volumeRange.x, _audioAsset.volumeRange.y);
         _audioSource.pitch  = Random.Range(_audioAsset.pitchRange.x, _audioAsset.pitchRange.y);
 

@@ -31,8 +31,18 @@ public class SaveManager : Singleton<SaveManager>
 
         PlayerPrefs.SetInt(EcologicalScoreKey, ScoreManager.Instance.currentEcologicalScore);
 
-        // Only discovered entries are written as 1; nothing here clears flags, so a discovery
-        // stays set across later saves.
+        // The flags of the listed assets are cleared first, so flags left by a deleted save are
+        // not restored; only discovered entries are then written as 1.
+        foreach (Interactable_ScriptableObject interactableSO in GameManager.Instance.gameSettings.interactables)
+        {
+            PlayerPrefs.DeleteKey($"{DiscoveredInteractableKeyPrefix}_{interactableSO.name}");
+        }
+
+        foreach (CraftPlantRecipe_ScriptableObject recipeSO in GameManager.Instance.gameSettings.recipes)
+        {
+            PlayerPrefs.DeleteKey($"{DiscoveredRecipeKeyPrefix}_{recipeSO.name}");
+        }
+
         foreach (Interactable_ScriptableObject discoveredInteractableSO in InteractableManager.Instance.discoveredInteractables)
         {
             Debug.Log(discoveredInteractableSO.name);

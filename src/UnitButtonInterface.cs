@@ -73,12 +73,12 @@ public class UnitButtonInterface : MonoBehaviour
     }
 
     /// <summary>
-    /// Ignored while the button's own object is inactive, because StartCoroutine would fail on an
-    /// inactive object and the flag would not match what the button shows.
+    /// Ignored while the button is inactive in the hierarchy, because StartCoroutine would fail on
+    /// an inactive object and the flag would not match what the button shows.
     /// </summary>
     public void SetSwapModeActive(bool is_active)
     {
-        if (!gameObject.activeSelf) return;
+        if (!gameObject.activeInHierarchy) return;
         _isSwapModeActive = is_active;
         
         if (buttonLocation != UnitButtonLocation.CrewList) return;
@@ -116,6 +116,7 @@ public class UnitButtonInterface : MonoBehaviour
     public void SetSelected(bool is_selected)
     {
         _isSelected = is_selected;
+        if (!borderImage) return;
 
         if (is_selected)
         {
@@ -155,7 +156,7 @@ public class UnitButtonInterface : MonoBehaviour
     {
         // The selected colour takes priority, so state changes leave the border alone until the
         // unit is deselected.
-        if (_isSelected) return;
+        if (_isSelected || !borderImage) return;
         if (buttonLocation == UnitButtonLocation.Ship) return;
         
         switch (CrewManager.Instance.units[unitIndex].state)
@@ -287,8 +288,8 @@ public class UnitButtonInterface : MonoBehaviour
         
         int queued_actions_count = GameActionManager.Instance.GetUnitQueuedActions(CrewManager.Instance.units[unitIndex]).Count;
         
-        // Shown only when the unit is selected and has at least one queued action.
-        cancelTasksButton.gameObject.SetActive(CrewManager.Instance.units[unitIndex].isSelected && queued_actions_count > 0);
+        // Shown only outside swap mode, when the unit is selected and has at least one queued action.
+        cancelTasksButton.gameObject.SetActive(!_isSwapModeActive && CrewManager.Instance.units[unitIndex].isSelected && queued_actions_count > 0);
     }
 
     private void GameActionManager_OnQueuedActionsUpdated(Unit unit, GameAction game_action, bool is_added)
@@ -341,6 +342,7 @@ public class UnitButtonInterface : MonoBehaviour
 
         // The designer-set border colour and visibility are captured before any state change
         // alters them, so they can be restored later.
+        if (!borderImage) return;
         _baseBorderColor = borderImage.color;
         _isBorderImageActiveAtStart = borderImage.gameObject.activeSelf;
     }
@@ -407,7 +409,13 @@ public class UnitButtonInterface : MonoBehaviour
 
     private void OnDestroy()
     {
+        CrewManager.Instance.AvailableUnitCountUpdated -= CrewManager_OnAvailableUnitCountUpdated;
         CrewManager.Instance.UnitsInShipValueChanged -= CrewManager_OnUnitsInShipValueChanged;
         LocalizationCustomManager.Instance.LanguageChanged -= LocalizationCustomManager_OnLanguageChanged;
+        GameActionManager.Instance.QueuedActionsUpdated -= GameActionManager_OnQueuedActionsUpdated;
+        if (unitIndex == -1) return;
+        CrewManager.Instance.units[unitIndex].StateChanged -= Unit_OnStateChanged;
+        CrewManager.Instance.units[unitIndex].SelectionChanged -= Unit_OnSelectionChanged;
+        CrewManager.Instance.units[unitIndex].SelectionChanged -= CrewManager_OnSelectionChanged;
     }
 }

@@ -80,8 +80,9 @@ public class UnitInfoInterface : MonoBehaviour
         }
     }
 
-    private void Start()
+    private void Awake()
     {
+        // Read before the first OnEnable, so an update made on first showing keeps the base colour.
         if (backgroundImage)
         {
             _baseBackgroundColor = backgroundImage.color;

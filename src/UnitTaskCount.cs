@@ -46,4 +46,10 @@ public class UnitTaskCount : MonoBehaviour
             gameObject.SetActive(false);
         }
     }
+
+    private void OnDestroy()
+    {
+        GameActionManager.Instance.GetUnitQueuedActionsUpdated(_linkedUnit) -= GameActionManager_OnUnitQueuedActionsUpdated;
+        GameManager.Instance.PhaseChanged -= GameManager_OnPhaseChanged;
+    }
 }

@@ -51,6 +51,11 @@ public class DayRuleTests
         // The old day's timer would have run out by now.
         Play.Do("wait 20");
         Assert.Equal(GamePhase.Morning, GameManager.Instance.currentPhase);
+        // With the ship piece brought back, a restart still reloads this area.
+        Play.Do(Steps.Select(1), "click 7 0", Steps.Confirm, "click 1 2", "press HUD/startDayButton", "wait 10");
+        Assert.True(GameManager.Instance.AreAllObjectivesCompleted());
+        Play.Do("press HUD/pauseButton", "press PauseMenu/restartButton", "wait 3");
+        Assert.Equal((1, "Valley"), (GameManager.Instance.currentZoneIndex, LevelManager.Instance.currentLoadedLevel.name));
     }
 
     [Fact]
@@ -123,6 +128,17 @@ public class DayRuleTests
     }
 
     [Fact]
+    public void ResourceTheTargetRefusesIsKept()
+    {
+        Play.NewGame();
+        var ground = Play.Piece<InteractableFertileGround>(4, 4);
+        Play.Do(Steps.Select(0), "click 5 1", Steps.Confirm, "click 4 4", Steps.Confirm);
+        Steps.EndDay();
+        Assert.Equal(InteractableState.Waiting, ground.state);
+        Assert.Equal(wood, Assert.Single(Object.FindObjectsOfType<InteractableDroppedResource>()).GetResourceGivenSO());
+    }
+
+    [Fact]
     public void GrowthAbilityOnAGroundWithoutASeedLetsTheDayEnd()
     {
         Play.NewGame();
@@ -134,6 +150,8 @@ public class DayRuleTests
     public void AbilityMultipliersAreUndoneWhenTheyEnd()
     {
         Play.NewGame();
+        // A boost that ends between two frames.
+        Play.Unit(0).GetComponentInChildren<MemberSpeedBoostAbility>().speedBoostDuration = 1.01f;
         var workshop = Play.Piece<InteractableCraftPlant>(6, 1);
         Unit bo = Play.Unit(1);
         // Ada cuts the wood that Cy takes to the workshop; Bo weeds then breaks the rock. Ada and Bo touch on their way.

@@ -99,10 +99,22 @@ public class FlowJobTests
         Opening();
         Play.Do("press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 1.5");
         Assert.Equal(GamePhase.MorningCinematic, Game.currentPhase);
-        Play.Do("press Overlay/skipButton", "wait 1");
-        Assert.Equal(GamePhase.Morning, Game.currentPhase);
+        // A second press during the skip's transition starts no second one.
+        int waits = 0;
+        Game.StartedWaiting += _ => waits++;
+        Play.Do("press Overlay/skipButton", "press Overlay/skipButton", "wait 1");
+        Assert.Equal((GamePhase.Morning, 1), (Game.currentPhase, waits));
         // Outside the cinematic it changes nothing.
         Play.Do("press Overlay/skipButton");
+        Assert.Equal(GamePhase.Morning, Game.currentPhase);
+    }
+
+    [Fact]
+    public void LevelWithoutShotsGoesFromTheCinematicToMorning()
+    {
+        Opening();
+        UnityEngine.Object.Destroy(Find<CinematicShot>());
+        Play.Do("press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton", "wait 2");
         Assert.Equal(GamePhase.Morning, Game.currentPhase);
     }
 
@@ -224,6 +236,10 @@ public class FlowJobTests
         Assert.Equal("Next area", Find<RecapInterface>().nextLevelText.text);
         Play.Do("press Recap/nextLevelButton", "wait 2", "press DialogueBox/panel/nextButton", "wait 3");
         Assert.Equal("Crater", LevelManager.Instance.currentLoadedLevel.name);
+        // The hidden in-game panels let clicks through during the cinematic.
+        Play.Do("press DialogueBox/panel/nextButton", "press DialogueBox/panel/nextButton");
+        Steps.Until(GamePhase.MorningCinematic);
+        Assert.False(InGameUIManager.Instance.allPanelsCanvasGroup.blocksRaycasts);
         Assert.Equal((2, 0), (Game.currentZoneIndex, Game.currentDayInZone));
     }
 

@@ -104,6 +104,8 @@ public class InterfaceJobTests
         Assert.Equal($"{HostAssets.gameSettings.ecologicalScoreAtStart}", book.ecologicalImpactInterface.GetComponent<RecapEcologicalImpactInterface>().previousDayScoreAmountText.text);
         Play.Do("press LogBook/backButton", "press LogBook/crewButton1/mainButton");
         Assert.Equal("Bo", book.crewInterface.unitInfoInterface.unitName.text);
+        // The page shown for the first time keeps its background colour.
+        Assert.Equal(Color.white, book.crewInterface.unitInfoInterface.backgroundImage.color);
         Play.Do("press LogBook/closeButton");
         Assert.False(book.gameObject.activeSelf);
     }

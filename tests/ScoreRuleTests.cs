@@ -54,6 +54,20 @@ public class ScoreRuleTests
     }
 
     [Fact]
+    public void ActivityRateCountsOnlyTheDaysWork()
+    {
+        Play.NewGame();
+        Play.Do(Steps.Select(0), "click 2 4", Steps.Confirm);
+        Steps.EndDay();
+        Assert.True(CrewManager.Instance.GetAverageActivityRate() > 0);
+        // Ada stays in the ship the next day and reports nothing.
+        Steps.NextDay();
+        Play.Do("toggle HUD/swapModeToggle on", Steps.Select(0), "toggle HUD/swapModeToggle off");
+        Steps.EndDay();
+        Assert.Equal(0f, CrewManager.Instance.GetAverageActivityRate());
+    }
+
+    [Fact]
     public void SaveKeysAreWrittenOnLevelLoadRestoredOnContinueAndDroppedByNewGame()
     {
         string path = Path.Combine(Path.GetTempPath(), $"rules-prefs-{Guid.NewGuid()}.txt");
@@ -87,7 +101,8 @@ public class ScoreRuleTests
             Play.Do("press Menu/startButton");
             Assert.Equal((false, true), (PlayerPrefs.HasKey("CurrentZone"), PlayerPrefs.HasKey("Food")));
             Play.Do("wait 3");
-            Assert.Equal((1, 3, 1), (PlayerPrefs.GetInt("CurrentZone"), Steps.Food, ScoreManager.Instance.currentEcologicalScore));
+            Assert.Equal((1, 3, 1, false, false), (PlayerPrefs.GetInt("CurrentZone"), Steps.Food, ScoreManager.Instance.currentEcologicalScore,
+                PlayerPrefs.HasKey("Interactable_Rock"), PlayerPrefs.HasKey("Recipe_WoodToPlank")));
 
             // A new game in the tutorial saves nothing, but quitting writes the dropped zone key.
             Play.Start(new HostOptions { prefs = path, onboarding = true });

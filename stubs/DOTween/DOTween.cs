@@ -91,6 +91,20 @@ namespace DG.Tweening
             return count;
         }
 
+        internal static int Kill(object target)
+        {
+            int count = 0;
+            foreach (Tween tween in _tweens)
+            {
+                if (tween.killed || !ReferenceEquals(tween.target, target)) continue;
+                tween.killed = true;
+                count++;
+            }
+
+            _tweens.RemoveAll(tween => tween.killed);
+            return count;
+        }
+
         private static void Update()
         {
             foreach (Tween tween in _tweens.ToArray())
@@ -128,6 +142,8 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static int DOComplete(this Component target, bool withCallbacks = false) => DOTween.Complete(target);
+
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target);
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => DOTween.Add<Vector3, Vector3, VectorOptions>(target, () => target.position, v => target.position = v, endValue, duration,
