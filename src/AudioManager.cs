@@ -225,7 +225,7 @@ public class AudioManager : Singleton<AudioManager>
         nightToMorningTransitionAudioPlayer.PlayAudioClip();
     }
 
-    private void BootstrapManager_OnLoadFinalized(Level_ScriptableObject level_scriptable, bool a)
+    private void BootstrapManager_OnLoadFinalized(Level_ScriptableObject level_scriptable, bool continue_game)
     {
         DoSetFloat("masterVolume", PlayerPrefs.GetFloat("masterVolume", .75f), transitionDuration);
         // Game event subscriptions wait for a finished load, so the managers they depend on exist

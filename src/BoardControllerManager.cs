@@ -59,17 +59,16 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         get => _currentSelectedInteractable;
         private set
         {
-            // True when the value changes, not when something gets selected; assigning the same
-            // value raises no events.
-            var wasSelected = value != _currentSelectedInteractable;
+            // Assigning the same value raises no events.
+            var has_changed = value != _currentSelectedInteractable;
 
-            if (wasSelected) InteractableUnselected?.Invoke(_currentSelectedInteractable);
+            if (has_changed) InteractableUnselected?.Invoke(_currentSelectedInteractable);
 
             _currentSelectedInteractable = value;
 
             // Unselected fires before the field changes and Selected after, and only for a
             // non-null new value.
-            if (wasSelected && _currentSelectedInteractable) InteractableSelected?.Invoke(_currentSelectedInteractable);
+            if (has_changed && _currentSelectedInteractable) InteractableSelected?.Invoke(_currentSelectedInteractable);
         }
     }
 
@@ -290,7 +289,7 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
             // action can remove the preview.
             var ghostResource = Instantiate(ghostResourcePrefab, action.tileToDropResource.interactablePosition,
                 Quaternion.identity, action.tileToDropResource.transform);
-            Singleton<GameActionManager>.Instance.MakeInteractableDependAction(ghostResource, action);
+            Singleton<GameActionManager>.Instance.MakeInteractableDependOnAction(ghostResource, action);
             ghostResource.AssignResourceSO(currentSelectedInteractable.GetResourceGivenSO(),
                 action.interactable is InteractableResource { isHidingPreview: true });
             // Chained ghosts record this new one so it is removed along with its source.
@@ -402,7 +401,7 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
             DeselectCurrentUnit();
     }
 
-    private void LevelManager_OnLevelStartLoading(Level_ScriptableObject level_scriptable)
+    private void LevelManager_OnLevelStartedLoading(Level_ScriptableObject level_scriptable)
     {
         DeselectCurrentUnit();
     }
@@ -416,7 +415,7 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         Singleton<InputManager>.Instance.ClickCanceled += InputManager_OnClickCanceled;
         Singleton<InputManager>.Instance.CursorMoved += InputManager_OnCursorMoved;
         Singleton<GameManager>.Instance.PhaseChanged += GameManager_OnPhaseChanged;
-        Singleton<LevelManager>.Instance.LevelStartedLoading += LevelManager_OnLevelStartLoading;
+        Singleton<LevelManager>.Instance.LevelStartedLoading += LevelManager_OnLevelStartedLoading;
         _eventSubscriptionCoroutine = null;
     }
 
@@ -439,6 +438,6 @@ public class BoardControllerManager : Singleton<BoardControllerManager>
         Singleton<InputManager>.Instance.ClickCanceled -= InputManager_OnClickCanceled;
         Singleton<InputManager>.Instance.CursorMoved -= InputManager_OnCursorMoved;
         Singleton<GameManager>.Instance.PhaseChanged -= GameManager_OnPhaseChanged;
-        Singleton<LevelManager>.Instance.LevelStartedLoading -= LevelManager_OnLevelStartLoading;
+        Singleton<LevelManager>.Instance.LevelStartedLoading -= LevelManager_OnLevelStartedLoading;
     }
 }

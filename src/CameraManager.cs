@@ -160,15 +160,15 @@ public class CameraManager : Singleton<CameraManager>
 
         // Pans at full speed when zoomed out and at movementSensitivityMultiplierWhenZoomedIn when
         // fully in; halfway in with 0.4 gives 0.7.
-        float normalizedSize = Mathf.Lerp(1, movementSensitivityMultiplierWhenZoomedIn, GetZoomPercentage());
+        float sensitivityMultiplier = Mathf.Lerp(1, movementSensitivityMultiplierWhenZoomedIn, GetZoomPercentage());
         // Deltas are divided by resolution so the same swipe fraction moves the same distance on
         // any screen; y is always forced to 0.
         Vector3 newPositionTarget = new Vector3(
             positionTarget.x + cursorMove.x / Screen.currentResolution.width * movementSensitivity.x *
-                normalizedSize,
+                sensitivityMultiplier,
             0,
             positionTarget.z + cursorMove.y / Screen.currentResolution.height * movementSensitivity.y *
-                normalizedSize);
+                sensitivityMultiplier);
 
         positionTarget = newPositionTarget;
     }
@@ -353,7 +353,7 @@ public class CameraManager : Singleton<CameraManager>
         _isViewLocked = current_state == InGameUIState.Dialogue;
     }
 
-    private void BootstrapManager_OnLoadFinalizedHandler(Level_ScriptableObject arg1, bool arg2)
+    private void BootstrapManager_OnLoadFinalized(Level_ScriptableObject level_scriptable, bool continue_game)
     {
         // Subscribed only after loading finishes, when InGameUIManager is ready.
         Singleton<InGameUIManager>.Instance.StateChanged += InGameUIManager_OnStateChanged;
@@ -369,7 +369,7 @@ public class CameraManager : Singleton<CameraManager>
         Singleton<InputManager>.Instance.CursorMoved += InputManager_OnCursorMoved;
         Singleton<InputManager>.Instance.CursorDeltaChanged += InputManager_OnCursorDeltaChanged;
         Singleton<InputManager>.Instance.Scrolled += InputManager_OnScrolled;
-        Singleton<BootstrapManager>.Instance.LoadFinalized += BootstrapManager_OnLoadFinalizedHandler;
+        Singleton<BootstrapManager>.Instance.LoadFinalized += BootstrapManager_OnLoadFinalized;
         Singleton<LevelManager>.Instance.LevelLoaded += LevelManager_OnLevelLoaded;
         positionTarget = cameraTargetPointParent.position;
         zoomTarget = zoomLevels.y;

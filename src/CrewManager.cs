@@ -444,7 +444,7 @@ public class CrewManager : Singleton<CrewManager>
 
         // Distinct stops the same asset from being added twice. Two different assets with the same
         // path still throw on Add.
-        foreach (Unit_ScriptableObject unit in unitsSO.Distinct()) { _unitScriptableObjects.Add(unit.unitNameLocalizationPath, unit); }
+        foreach (Unit_ScriptableObject unit_so in unitsSO.Distinct()) { _unitScriptableObjects.Add(unit_so.unitNameLocalizationPath, unit_so); }
 
         Singleton<GameManager>.Instance.PhaseChanged += GameManager_OnPhaseChanged;
     }

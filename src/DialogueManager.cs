@@ -133,7 +133,7 @@ public class DialogueManager : Singleton<DialogueManager>
    /// Returns null when nothing matches, when no available speaker fits, or when everything is on
    /// cooldown. The caller falls back to the default dialogue.
    /// </summary>
-   private DialogueData GetRandomDialogueLineData(string key, bool ignore_speakers, bool ignore_cooldowns)
+   private DialogueData GetRandomDialogueData(string key, bool ignore_speakers, bool ignore_cooldowns)
    {
       key = dialogueSettings.dialogueCategory + "/" + key;
 
@@ -183,7 +183,7 @@ public class DialogueManager : Singleton<DialogueManager>
    {
       DialogueStarted?.Invoke();
 
-      currentDialogueData = GetRandomDialogueLineData(key, ignore_speakers, ignore_cooldowns);
+      currentDialogueData = GetRandomDialogueData(key, ignore_speakers, ignore_cooldowns);
       if (currentDialogueData != null)
       {
          StartDialogueCooldown(currentDialogueData, dialogueSettings.dialogueCooldown);

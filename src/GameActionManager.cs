@@ -136,15 +136,15 @@ public class GameActionManager : Singleton<GameActionManager>
       game_action.keepInteractableWhenDequeued = keep_when_dequeued;
    } 
    
-   public void MakeInteractableDependAction(InteractableBase interactable, GameAction dependent, bool keep_when_dequeued = false)
+   public void MakeInteractableDependOnAction(InteractableBase interactable, GameAction game_action, bool keep_when_dequeued = false)
    {
       if (_orderedGameActions.Count == 0)
       {
          return;
       }
 
-      dependent.outputInteractable = interactable;
-      dependent.keepInteractableWhenDequeued = keep_when_dequeued;
+      game_action.outputInteractable = interactable;
+      game_action.keepInteractableWhenDequeued = keep_when_dequeued;
    }
    
    public void EnqueueGameAction(Unit performing_unit, InteractableDynamic interactable)

@@ -95,7 +95,7 @@ public class InGameUIManager : Singleton<InGameUIManager>
         }
     }
 
-    private void GameManager_OnControllerStateChanged(ControllerPhaseState controller_phase_state)
+    private void BoardControllerManager_OnControllerStateChanged(ControllerPhaseState controller_phase_state)
     {
 	    // This local hides the property; the property is set through this.state at the end.
 	    InGameUIState state;
@@ -139,7 +139,7 @@ public class InGameUIManager : Singleton<InGameUIManager>
     private void Start()
     {
         Singleton<GameManager>.Instance.PhaseChanged += GameManager_OnPhaseChanged;
-        Singleton<BoardControllerManager>.Instance.ControllerStateChanged += GameManager_OnControllerStateChanged;
+        Singleton<BoardControllerManager>.Instance.ControllerStateChanged += BoardControllerManager_OnControllerStateChanged;
         Singleton<DialogueManager>.Instance.DialogueStarted += DialogueManager_OnDialogueStarted;
 
         // The UI starts hidden and does not take clicks until the first Morning calls DisplayUI.

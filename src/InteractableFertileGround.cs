@@ -107,7 +107,7 @@ public class InteractableFertileGround : InteractableRequiringResource
         }
     }
 
-    private void InteractableBase_OnDeactivated(InteractableBase a)
+    private void InteractableBase_OnDeactivated(InteractableBase interactable)
     {
         // Unsubscribed before the reset nulls the reference.
         _instantiatedInteractable.Deactivated -= InteractableBase_OnDeactivated;

@@ -34,7 +34,7 @@ public class LevelSelectionInterface : MonoBehaviour
         onBoardingToggle.isOn = Singleton<BootstrapManager>.Instance.useOnBoarding;
         onBoardingToggle.onValueChanged.AddListener((value) => Singleton<BootstrapManager>.Instance.useOnBoarding = value);
         settingsButton.onClick.AddListener(SettingsButton_OnClick);
-        startButton.onClick.AddListener(StartButton_OnCLick);
+        startButton.onClick.AddListener(StartButton_OnClick);
         continueButton.onClick.AddListener(ContinueButton_OnClick);
         creditsButton.onClick.AddListener(CreditsButton_OnClick);
         quitButton.onClick.AddListener(QuitButton_OnClick);
@@ -76,7 +76,7 @@ public class LevelSelectionInterface : MonoBehaviour
             Addressables.LoadResourceLocationsAsync("Zone");
         locations_handle.Completed +=
              delegate (AsyncOperationHandle<IList<UnityEngine.ResourceManagement.ResourceLocations.IResourceLocation>> handle)
-                 { LevelOperationHandle_OnCompleted(handle, ref zone_handles); };
+                 { LocationsHandle_OnCompleted(handle, ref zone_handles); };
 
         yield return new WaitUntil(() => locations_handle.IsDone);
         yield return AddressablesHelper.WaitForHandles(zone_handles);
@@ -108,7 +108,7 @@ public class LevelSelectionInterface : MonoBehaviour
         sceneSelectionDropdown.value = 0;
     }
 
-    private void LevelOperationHandle_OnCompleted(
+    private void LocationsHandle_OnCompleted(
         AsyncOperationHandle<IList<UnityEngine.ResourceManagement.ResourceLocations.IResourceLocation>> handle,
         ref List<AsyncOperationHandle<Zone_ScriptableObject>> zone_handles)
     {
@@ -124,7 +124,7 @@ public class LevelSelectionInterface : MonoBehaviour
     /// Starting a new game deletes the save before the level loads, so Continue cannot resume the
     /// old run.
     /// </summary>
-    private void StartButton_OnCLick()
+    private void StartButton_OnClick()
     {
         // Start and Continue share this flag, so only one fade and load can begin.
         if (_wasStartButtonPressed)

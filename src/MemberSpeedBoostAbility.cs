@@ -101,12 +101,12 @@ public class MemberSpeedBoostAbility : UnitAbility
         if (!other.CompareTag(unitTag)) return;
 
         // The Unit component is looked up two levels above the touching collider.
-        var components = other.transform.parent?.parent?.GetComponent<Unit>();
-        if (components == null) return;
+        var other_unit = other.transform.parent?.parent?.GetComponent<Unit>();
+        if (other_unit == null) return;
 
-        if (components == _unit ||
+        if (other_unit == _unit ||
             Singleton<GameManager>.Instance.currentPhase != GamePhase.Day) return;
 
-        StartCoroutine(SpeedBoostRoutine(components));
+        StartCoroutine(SpeedBoostRoutine(other_unit));
     }
 }

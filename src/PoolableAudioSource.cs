@@ -51,7 +51,7 @@ public class PoolableAudioSource : PoolableObject
     /// </summary>
     public override void ResetForStorage()
     {
-        _resetForStorageCoroutine = StartCoroutine(Changes());
+        _resetForStorageCoroutine = StartCoroutine(ResetForStorageCoroutine());
     }
     /// <summary>
     /// Plays the audio clip associated with the audio asset.
@@ -121,7 +121,7 @@ public class PoolableAudioSource : PoolableObject
     /// Resets the state of the audio source and stops playback.
     /// </summary>
     /// <returns>An enumerator for the coroutine.</returns>
-    private IEnumerator Changes()
+    private IEnumerator ResetForStorageCoroutine()
     {
         DuckVolume();
         // Waits the same 0.5 seconds as DuckVolume's default fade, so Stop only runs once the fade

@@ -70,7 +70,7 @@ public class RecapEcologicalImpactInterface : MonoBehaviour
 
         // Started after all texts are set, so the description is refreshed with its final color
         // and text.
-        StartCoroutine(forceuiupdate());
+        StartCoroutine(ForceUIUpdate());
     }
 
     private void UpdateLandingText()
@@ -176,7 +176,7 @@ public class RecapEcologicalImpactInterface : MonoBehaviour
         }
     }
 
-    private IEnumerator forceuiupdate()
+    private IEnumerator ForceUIUpdate()
     {
         // The description object is turned off for one frame and back on.
         impactDescription.gameObject.SetActive(false);

@@ -39,7 +39,7 @@ public class RecapInterface : MonoBehaviour
     /// <summary>
     /// Set in onboarding zones so OpenPanel leaves the buttons disabled outside the tutorial steps.
     /// </summary>
-    private bool _disableButtons;
+    private bool _isOnBoardingZone;
 
     public void ToggleHideInterface()
     {
@@ -127,15 +127,15 @@ public class RecapInterface : MonoBehaviour
 
         // The next day is only allowed with something usable to interact with and a crew that is
         // not all hungry.
-        nextDayButton.interactable = has_usable_interactable && !all_units_hungry && !_disableButtons;
+        nextDayButton.interactable = has_usable_interactable && !all_units_hungry && !_isOnBoardingZone;
         if(GameManager.Instance.AreAllObjectivesCompleted())
         {
-            nextLevelButton.interactable = !_disableButtons;
+            nextLevelButton.interactable = !_isOnBoardingZone;
             nextLevelText.text = LocalizationManager.GetTranslation(GameManager.Instance.IsLastZone() ? leavePlanetLocalizationPath : nextAreaLocalizationPath);
         }
         else if(all_units_hungry || !has_usable_interactable)
         {
-            nextLevelButton.interactable = !_disableButtons;
+            nextLevelButton.interactable = !_isOnBoardingZone;
             nextLevelText.text = LocalizationManager.GetTranslation(restartZoneLocalizationPath);
         }
         else
@@ -160,11 +160,11 @@ public class RecapInterface : MonoBehaviour
 
     private void LevelManager_OnLateLevelLoaded(Level_ScriptableObject level_scriptable)
     {
-        _disableButtons = level_scriptable.linkedZone.IsOnBoarding();
+        _isOnBoardingZone = level_scriptable.linkedZone.IsOnBoarding();
         // Both buttons are enabled in onboarding zones and disabled otherwise until OpenPanel sets
         // them again.
-        nextLevelButton.interactable = _disableButtons;
-        nextDayButton.interactable = _disableButtons;
+        nextLevelButton.interactable = _isOnBoardingZone;
+        nextDayButton.interactable = _isOnBoardingZone;
     }
 
     private void LocalizationCustomManager_OnLanguageChanged()

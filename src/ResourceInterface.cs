@@ -28,9 +28,9 @@ public class ResourceInterface : MonoBehaviour
         animator.SetBool("IsPulsating", is_pulsating);
     }
 
-    private void GameManager_OnResourceInventoryUpdated(ResourceType resource_SO)
+    private void GameManager_OnResourceInventoryUpdated(ResourceType resource_type)
     {
-        if (resource_SO == resourceSO.resourceType)
+        if (resource_type == resourceSO.resourceType)
         {
             UpdateInterface();
         }

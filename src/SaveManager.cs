@@ -68,7 +68,7 @@ public class SaveManager : Singleton<SaveManager>
             GameManager.Instance.resourceInventory.SetResourceAmount(ResourceType.Food, PlayerPrefs.GetInt(FoodKey));
 
             // Sets the ecological score
-            ScoreManager.Instance.SetEcologicalRating(PlayerPrefs.GetInt(EcologicalScoreKey));
+            ScoreManager.Instance.SetEcologicalScore(PlayerPrefs.GetInt(EcologicalScoreKey));
 
             // Iterates the settings list, not saved keys, so only assets still listed in game
             // settings can be restored.

@@ -143,7 +143,7 @@ public class ScoreManager : Singleton<ScoreManager>
         return gameSettings.ecologicalImpactRatingSteps.Length;
     }
 
-    public void SetEcologicalRating(int amount)
+    public void SetEcologicalScore(int amount)
     {
         currentEcologicalScore = amount;
     }

@@ -308,7 +308,7 @@ public class Unit : MonoBehaviour
         {
             if (TryDropItemOnGround())
                 yield break;
-            if (TryDropItemOnShip())
+            if (TryDropItemOnClosestTile())
                 yield break;
 
             yield return new WaitForSeconds(tryDropItemPeriod);
@@ -331,7 +331,7 @@ public class Unit : MonoBehaviour
             return false;
         }
 
-        bool TryDropItemOnShip()
+        bool TryDropItemOnClosestTile()
         {
             // Falls back to the closest free tile only after movement has ended.
             if (!unitMovements.hasReachedDestination)

@@ -19,12 +19,12 @@ public class ScoreRuleTests
         // score of 1, a score on an inner step falling into the lower bracket.
         foreach (var (value, rating, penalty) in new[] { (-11, 0, -2), (-10, 1, -1), (0, 2, -1), (1, 2, 0), (10, 3, 1) })
         {
-            score.SetEcologicalRating(value);
+            score.SetEcologicalScore(value);
             Assert.Equal((value, rating, penalty), (score.currentEcologicalScore, score.GetEcologicalRating(), score.GetEcologicalPenaltyLevel()));
         }
         score.AddEcologicalScore(100);
         Assert.Equal(gameSettings.maximumEcologicalImpact, score.currentEcologicalScore);
-        score.SetEcologicalRating(-100);
+        score.SetEcologicalScore(-100);
         Assert.Equal(gameSettings.minimumEcologicalImpact, score.currentEcologicalScore);
     }
 
@@ -80,7 +80,7 @@ public class ScoreRuleTests
             // The score is saved before the landing adds to it, as a continued game lands again.
             Assert.Equal((3, 1, gameSettings.ecologicalScoreAtStart), (PlayerPrefs.GetInt("Food"), PlayerPrefs.GetInt("CurrentZone"), PlayerPrefs.GetInt("EcologicalScore")));
             GameManager.Instance.CHEAT_AddFood(4);
-            ScoreManager.Instance.SetEcologicalRating(-5);
+            ScoreManager.Instance.SetEcologicalScore(-5);
             InteractableManager.Instance.DiscoverInteractable(kinds["Rock"]);
             InteractableManager.Instance.discoveredCraftPlantRecipes.Add(gameSettings.recipes[0]);
             // The next zone's load saves (the cheat takes that zone's landing score back first).
