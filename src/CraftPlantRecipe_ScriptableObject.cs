@@ -21,7 +21,7 @@ public class CraftPlantRecipe_ScriptableObject : ScriptableObject_Base
     /// </summary>
     public override int GetHashCode()
     {
-        return ((Object)this).name.GetHashCode();
+        return name.GetHashCode();
     }
 
     public override bool Equals(object other)

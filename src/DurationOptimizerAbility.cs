@@ -30,7 +30,7 @@ public class DurationOptimizerAbility : UnitAbility
         if (_currentCombo == 0)
         {
             _previousMultiplier = 1;
-            if (_unit.currentInteractableSpeedModifiers.TryGetValue(_lastInteractableInteracted!,
+            if (_unit.currentInteractableSpeedModifiers.TryGetValue(_lastInteractableInteracted,
                     out float multiplier)) _previousMultiplier = multiplier;
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-[Serializable, ]
+[Serializable]
 public class GameAction : IEquatable<GameAction> {
     public InteractableDynamic interactable {
         // The first target is the primary one; this is null once every target has been deactivated

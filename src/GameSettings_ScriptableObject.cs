@@ -70,6 +70,6 @@ public class GameSettings_ScriptableObject : ScriptableObject_Base
     /// </summary>
     public int GetPenalty(float multiplier)
     {
-        return (int) ((float) basePenalty / multiplier * (multiplier < 1 ? penaltyMultiplier : 1/penaltyMultiplier) - (float) basePenalty);
+        return (int) (basePenalty / multiplier * (multiplier < 1 ? penaltyMultiplier : 1/penaltyMultiplier) - basePenalty);
     }
 }
