@@ -163,14 +163,12 @@ public class CameraManager : Singleton<CameraManager>
         float sensitivityMultiplier = Mathf.Lerp(1, movementSensitivityMultiplierWhenZoomedIn, GetZoomPercentage());
         // Deltas are divided by resolution so the same swipe fraction moves the same distance on
         // any screen; y is always forced to 0.
-        Vector3 newPositionTarget = new Vector3(
+        positionTarget = new Vector3(
             positionTarget.x + cursorMove.x / Screen.currentResolution.width * movementSensitivity.x *
                 sensitivityMultiplier,
             0,
             positionTarget.z + cursorMove.y / Screen.currentResolution.height * movementSensitivity.y *
                 sensitivityMultiplier);
-
-        positionTarget = newPositionTarget;
     }
 
     private void InputManager_OnScrolled(float value)
@@ -194,9 +192,7 @@ public class CameraManager : Singleton<CameraManager>
                                   normalizedCursorPos.y * moveMultiplierPerZoomIncrement);
         }
 
-        float zoomAmount = scrollValue * zAmountPerScroll;
-
-        zoomTarget += zoomAmount;
+        zoomTarget += scrollValue * zAmountPerScroll;
     }
 
     private void BoardControllerManager_OnControllerStateChanged(ControllerPhaseState phase)
@@ -305,8 +301,7 @@ public class CameraManager : Singleton<CameraManager>
         if (_isPinching)
         {
             float distanceDelta = _distanceBetweenPinchFingers - _basePinchDistance;
-            float zoomAmount = distanceDelta * pinchSensitivity;
-            zoomTarget += zoomAmount;
+            zoomTarget += distanceDelta * pinchSensitivity;
         }
 
         _basePinchDistance = _distanceBetweenPinchFingers;

@@ -48,8 +48,7 @@ public class DialogueManager : Singleton<DialogueManager>
       dialogues.Clear();
       specific_dialogues.Clear();
 
-      List<string> dialogue_terms = LocalizationManager.GetTermsList(dialogueSettings.dialogueCategory);
-      foreach (string term in dialogue_terms)
+      foreach (string term in LocalizationManager.GetTermsList(dialogueSettings.dialogueCategory))
       {
          string[] split_term = term.Split('_');
          if (split_term.Length < 2)
@@ -501,8 +500,7 @@ public class DialogueManager : Singleton<DialogueManager>
          ""
       ));
 
-      string term = dialogueSettings.hasNewCrewmateTerm + unit_name;
-      SetTermAvailable(term);
+      SetTermAvailable(dialogueSettings.hasNewCrewmateTerm + unit_name);
    }
 
    private void GameManager_OnPhaseChanged(GamePhase game_phase)

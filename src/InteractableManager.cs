@@ -133,9 +133,7 @@ public class InteractableManager : Singleton<InteractableManager>
 
     private void LevelManager_OnLevelLoaded(Level_ScriptableObject level_scriptable)
     {
-	    Dictionary<InteractableDynamicBulk, HashSet<InteractableDynamicBulk>> all_bulks = ComputeBulks();
-
-	    foreach (HashSet<InteractableDynamicBulk> bulk in all_bulks.Values)
+	    foreach (HashSet<InteractableDynamicBulk> bulk in ComputeBulks().Values)
 	    {
 		    // All members of one group share a single GameAction, so queuing one bulk acts on the
 		    // whole connected group.

@@ -119,14 +119,12 @@ public class OnBoardingInterface : MonoBehaviour
         if (tile)
         {
             Vector3 world_position = tile.interactablePosition + tilePointerOffset;
-            Vector3 position_on_screen = Singleton<CameraManager>.Instance.mainCamera.WorldToScreenPoint(world_position);
-            pointerTransform.position = position_on_screen;
+            pointerTransform.position = Singleton<CameraManager>.Instance.mainCamera.WorldToScreenPoint(world_position);
         }
         else if (unit)
         {
             Vector3 world_position = unit.transform.position + unitPointerOffset;
-            Vector3 position_on_screen = Singleton<CameraManager>.Instance.mainCamera.WorldToScreenPoint(world_position);
-            pointerTransform.position = position_on_screen;
+            pointerTransform.position = Singleton<CameraManager>.Instance.mainCamera.WorldToScreenPoint(world_position);
         }
     }
 

@@ -40,7 +40,6 @@ public abstract class PoolableObject : MonoBehaviour
     /// </summary>
     public virtual PoolableObject GenerateObject()
     {
-        GameObject get_component = Instantiate(gameObject);
-        return get_component.GetComponent<PoolableObject>();
+        return Instantiate(gameObject).GetComponent<PoolableObject>();
     }
 }

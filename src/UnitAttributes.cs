@@ -20,9 +20,7 @@ public class UnitAttributes : MonoBehaviour
 
     public void AddAttribute(UnitAttribute_ScriptableObject unit_attribute_so)
     {
-        var has_attribute = HasAttribute(unit_attribute_so, out var count);
-
-        if (has_attribute)
+        if (HasAttribute(unit_attribute_so, out var count))
         {
             // Stacks are capped at instanceLimit, and a capped add raises no event.
             if (count >= unit_attribute_so.instanceLimit)
@@ -36,9 +34,7 @@ public class UnitAttributes : MonoBehaviour
     }
 
     public void RemoveAttribute(UnitAttribute_ScriptableObject unit_attribute_so, int amount = 1) {
-        var has_attribute = HasAttribute(unit_attribute_so, out var count);
-
-        if (!has_attribute)
+        if (!HasAttribute(unit_attribute_so, out var count))
             return;
 
         // A removal larger than the stack deletes the entry rather than leaving a negative count.
