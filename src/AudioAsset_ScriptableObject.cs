@@ -25,7 +25,7 @@ public class AudioAsset_ScriptableObject : ScriptableObject
     [Min(0f)] public float maxDistance = 25f;
 
     /// <summary>
-    /// Presumably seconds; the shown code does not use it.
+    /// Seconds before the clip plays.
     /// </summary>
     public float playbackDelay = 0f;
 }

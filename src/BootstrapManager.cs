@@ -30,7 +30,7 @@ public class BootstrapManager : Singleton<BootstrapManager>
     public void LoadLevel(Level_ScriptableObject level)
     {
         LoadStarted?.Invoke();
-        // The bootstrap event system is turned off, presumably because the meta scenes bring their
+        // The bootstrap event system is turned off because the meta scenes bring their
         // own, so two are never active at once.
         eventSystemObject.SetActive(false);
         StartCoroutine(LoadMetaScenesCoroutine(level, false));

@@ -51,7 +51,6 @@ public class InteractableFertileGround : InteractableRequiringResource
         // this tile to it until the plan is finished or cancelled.
         plantedSeedParentGo.SetActive(true);
 
-        // Do not rename as temporary
         _instantiatedInteractable = Instantiate(seedResource.interactablePlantedSeed, interactableParent);
         _instantiatedInteractable.transform.position = tile.interactablePosition;
 
