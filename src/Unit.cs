@@ -444,8 +444,8 @@ public class Unit : MonoBehaviour
             currentGameAction = action;
 
             // Resource-requiring targets are attempted only if they accept no resource, or if the
-            // unit carries one they accept.
-            if (action.interactable is not InteractableRequiringResource || action.interactable is InteractableRequiringResource { canInteractWithoutResource: true } || ((InteractableRequiringResource)action.interactable).IsResourceValid(carriedResource))
+            // unit carries something.
+            if (action.interactable is not InteractableRequiringResource || action.interactable is InteractableRequiringResource { canInteractWithoutResource: true } || ((InteractableRequiringResource)action.interactable).requiredResource.Contains(carriedResource) || carriedResource)
                 yield return GoToInteractable(action);
         }
 

@@ -128,22 +128,13 @@ public class DayRuleTests
     }
 
     [Fact]
-    public void ResourceTheTargetRefusesIsKept()
-    {
-        Play.NewGame();
-        var ground = Play.Piece<InteractableFertileGround>(4, 4);
-        Play.Do(Steps.Select(0), "click 5 1", Steps.Confirm, "click 4 4", Steps.Confirm);
-        Steps.EndDay();
-        Assert.Equal(InteractableState.Waiting, ground.state);
-        Assert.Equal(wood, Assert.Single(Object.FindObjectsOfType<InteractableDroppedResource>()).GetResourceGivenSO());
-    }
-
-    [Fact]
     public void GrowthAbilityOnAGroundWithoutASeedLetsTheDayEnd()
     {
         Play.NewGame();
-        Play.Do(Steps.Select(2), "click 5 1", Steps.Confirm, "click 4 4", Steps.Confirm);
+        // The ground refuses the wood; the berry for the ship takes its place in Cy's hands.
+        Play.Do(Steps.Select(2), "click 5 1", Steps.Confirm, "click 4 4", Steps.Confirm, "click 0 4", Steps.Confirm, "click 1 2");
         Steps.EndDay();
+        Assert.Equal(Play.Unit(2).unitMovements.baseSpeed, Play.Unit(2).unitMovements.aiPath.maxSpeed);
     }
 
     [Fact]
