@@ -131,7 +131,7 @@ public class DayRuleTests
     public void GrowthAbilityOnAGroundWithoutASeedLetsTheDayEnd()
     {
         Play.NewGame();
-        // The ground refuses the wood; the berry for the ship takes its place in Cy's hands.
+        // The ground refuses the wood when it finishes and empties Cy's hands; then she takes the berry to the ship.
         Play.Do(Steps.Select(2), "click 5 1", Steps.Confirm, "click 4 4", Steps.Confirm, "click 0 4", Steps.Confirm, "click 1 2");
         Steps.EndDay();
         Assert.Equal(Play.Unit(2).unitMovements.baseSpeed, Play.Unit(2).unitMovements.aiPath.maxSpeed);
